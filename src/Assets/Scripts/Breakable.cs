@@ -20,7 +20,6 @@ public class Breakable : GameObj {
 		if (name == "crate") {
 			state = S_CRATE;
 			dieState = S_CRATEDIE;
-			objSpawn = new GameObject[1];
 		}
 
 		if (objectID == string.Empty) {
@@ -39,6 +38,7 @@ public class Breakable : GameObj {
 		go.transform.parent = transform.parent;
 
 		setState (S_DIE);
+		MapManager.removeObject(this);
 	}
 
 	void FixedUpdate() {

@@ -122,4 +122,183 @@ public partial class Enemy : GameObj {
 	public static int BOSSBEHEMOTHTURRETMISSILE = 2940;
 	public static int BOSSBEHEMOTHTHRUSTER = 2950;
 	public static int BOSSBEHEMOTHMONSTER = 2960;
+
+	bool isAwake;
+	static System.Collections.Generic.Dictionary<string, int> types;
+
+	static System.Collections.Generic.Dictionary<string, int> getTypes() {
+		if (types == null) {
+			types = new System.Collections.Generic.Dictionary<string, int>();
+			foreach (System.Reflection.FieldInfo f in typeof(Enemy).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static)) {
+				if (f.FieldType == typeof(int) && !f.Name.StartsWith("AI_")) {
+					types[f.Name.ToLower()] = (int)f.GetValue(null);
+				}
+			}
+		}
+		return types;
+	}
+
+	public static int getType(string n) {
+		int t;
+		if (n.StartsWith("terrivorep")) {
+			return BOSSTERRIVOREPART;
+		}
+		return getTypes().TryGetValue(n.ToLower(), out t) ? t : -1;
+	}
+
+	public static string getTypeName(int t) {
+		foreach (System.Collections.Generic.KeyValuePair<string, int> i in getTypes()) {
+			if (i.Value == t) {
+				return i.Key;
+			}
+		}
+		return "";
+	}
+
+	public new void Start() {
+		base.Start();
+		rigidbody = GetComponent<Rigidbody>();
+		pos = transform.position;
+		if (enemyType < 0) {
+			enemyType = getType(name);
+			if (enemyType < 0 && !(transform.parent && transform.parent.GetComponentInParent<Enemy>())) {
+				Debug.LogWarning("Enemy: no type for " + name);
+			}
+		}
+		defaultState = enemyType;
+		introState = System.Array.IndexOf(new int[] {BOSSGREATONE, BOSSBEHEMOTHMONSTER, BOSSRECYCLERBOT, BOSSRECYCLER, BOSSMALICE, ENEMYWATCHER1,
+			BOSSPROTOHYDRA, BOSSHALCYON, BOSSKOJORIUS, BOSSCRUSHINATOR, BOSSTERRIVORE, BOSSBLACKBIRD}, enemyType) >= 0 ? enemyType + AI_INTRO : 0;
+		dieState = System.Array.IndexOf(new int[] {ENEMYBUBBLE1, ENEMYBUBBLE2, ENEMYBUBBLE3, BOSSMALICE, ENEMYBOULDER1, ENEMYSKYBREAKER,
+			BOSSKOJORIUS, ENEMYROCK1, ENEMYROCK2, BOSSTERRIVOREPART}, enemyType) >= 0 ? enemyType + AI_DIE : S_DIE;
+		hurtState = 0;
+		teamID = 2;
+		hp *= getTypeName(enemyType).StartsWith("boss") ? GameUI.bossHPRatio : GameUI.aiHPRatio;
+		maxHP = hp;
+		if (!isSpawn) {
+			damage = baseDamage = baseDamage * GameUI.aiDamageRatio;
+			int x = Mathf.RoundToInt(pos.x * 10), y = Mathf.RoundToInt(pos.y * 10);
+			rndID = Mathf.Abs(x + y);
+			if (string.IsNullOrEmpty(objectID)) {
+				string id = objectID = "e" + name + "_" + x + "_" + y;
+				for (int i = 1; MapManager.objectMap[objectID] != null; i++) {
+					objectID = id + "_" + i;
+				}
+				MapManager.addObjectID(objectID, this);
+			}
+		}
+		euler = transform.eulerAngles;
+		initFlash();
+		if (enemyType == BOSSKOJORIUS) {
+			for (int i = 0; i < objPet.Length; i++) {
+				if (objPet[i]) {
+					objPet[i].objParent = this;
+				}
+			}
+		}
+		if (enemyType == BOSSKOJORIUSPART) {
+			if (!objParent && transform.parent) {
+				objParent = transform.parent.GetComponentInParent<GameObj>();
+			}
+			if (objParent) {
+				spawnPos = transform.position - objParent.transform.position;
+			}
+		}
+	}
+
+	void wake() {
+		isAwake = true;
+		spawnFrame = Common.FrameCount() + 1;
+		spawnPosScreen = transform.position - MapManager.targetCamPos;
+		if (System.Array.IndexOf(new int[] {BOSSCRUSHINATOR, BOSSTERRIVORE, BOSSBLACKBIRD, BOSSKOJORIUS, BOSSHALCYON, BOSSPROTOHYDRA,
+			BOSSMALICE, BOSSGREATONE}, enemyType) >= 0) {
+			GameUI.setBoss(this, getTypeName(enemyType).Substring(4).ToUpper());
+		}
+		if (state != 0 || enemyType < 0 || enemyType == ENEMYWORMPURPLEPART || enemyType == ENEMYSNAKE1PART) {
+			return;
+		}
+		state = introState > 0 ? introState : wakeRange > 0 ? AI_IDLE : defaultState;
+		stateFrame = 0;
+	}
+
+	public void FixedUpdate() {
+		if (flashFrame > 0) {
+			updateFlash();
+		}
+		pos = transform.position;
+		if (!isAwake) {
+			if (!isSpawn && pos.x > MapManager.targetCamPos.x + MapManager.camRangeX) {
+				return;
+			}
+			wake();
+		}
+		stateFrame++;
+		doAI();
+		if (state == S_DIE) {
+			doEnemyDie();
+		}
+		oldPos = pos;
+	}
+
+	void doEnemyDie() {
+		float ratio = rewardRatio > 0 ? rewardRatio : isBoss ? 50 : 1;
+		Vector3 dir = hurtPos == Vector3.zero ? Vector3.zero : Vector3.Normalize(pos - hurtPos);
+		if (fxDie) {
+			GameObject fx = (GameObject)Instantiate(fxDie, transform.position, Quaternion.identity);
+			fx.transform.parent = MapManager.rootRoom.transform;
+		}
+		if (objCorpse) {
+			GameObject c = (GameObject)Instantiate(objCorpse, transform.position, transform.rotation);
+			if (c.GetComponent<Corpse>()) {
+				c.GetComponent<Corpse>().hurtDir = dir;
+			}
+			if (c.GetComponent<CorpseBoss>()) {
+				c.GetComponent<CorpseBoss>().hurtDir = dir;
+			}
+			if (c.GetComponent<CorpseSkyBreaker>()) {
+				c.GetComponent<CorpseSkyBreaker>().hurtDir = dir;
+			}
+		}
+		int coins = Mathf.RoundToInt(coinCount * ratio);
+		if (isBoss) {
+			GameUI.bossCoinCount += coins;
+		} else {
+			while (coins > 0) {
+				int k = coins >= 250 ? 7 : coins >= 100 ? 6 : coins >= 25 ? 5 : 0;
+				coins -= k == 7 ? 250 : k == 6 ? 100 : k == 5 ? 25 : 10;
+				Vector3 p = pos + new Vector3(-1 + Common.Rnd(2f, this), -1 + Common.Rnd(2f, this), 0);
+				p.x = Mathf.Max(p.x, MapManager.targetCamPos.x - 4);
+				GameObject coin = (GameObject)Instantiate(MapManager.GetInstance().spawnList[k], p, Quaternion.identity);
+				coin.transform.parent = MapManager.rootRoom.transform;
+			}
+		}
+		if (Player.GetMyPlayer()) {
+			GameUI.addXPChar(GameUI.myCharID, xp * ratio);
+		}
+		MapManager.removeObject(this);
+	}
+
+	void createSkeleton() {
+		GameObj obj = doSpawn(0);
+		obj.transform.position = pos + transform.up * 2;
+		obj.transform.LookAt(MyCamera.getInstance().transform.position);
+		if (obj.transform.forward.z != 0) {
+			obj.transform.position += obj.transform.forward * ((MapManager.targetCamPos.z - obj.transform.position.z) / obj.transform.forward.z);
+		}
+		obj.pos = obj.transform.position;
+		obj.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
+		obj.transform.LookAt(obj.pos + transform.up, Vector3.back);
+		obj.vel = transform.up * 0.15f;
+		obj.euler = obj.transform.eulerAngles;
+	}
+
+	bool isAIShoot(int a, int b, float percent) {
+		if (!targetObj) {
+			return false;
+		}
+		int d = stateFrame - shootFrame;
+		if (d < 0 || (d % b != 0 && d % b != a)) {
+			return false;
+		}
+		return Common.Rnd(100, this) < percent;
+	}
 }
