@@ -44,6 +44,12 @@ public static class Commands {
 		case "status":
 			status(output);
 			break;
+		case "spawn":
+			Spawner.Run(w, output);
+			break;
+		case "peer":
+			Peers.Run(w, output);
+			break;
 		default:
 			output("unknown command: " + w[0]);
 			break;
@@ -117,5 +123,6 @@ public static class Commands {
 			if (kind != null) output(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} hp {3:0}/{4:0} at {5}", kind, e.Key, obj.name, obj.hp, obj.maxHP, v(obj.transform.position)));
 		}
 		output("objects " + objects);
+		Peers.Status(output);
 	}
 }

@@ -50,7 +50,7 @@ public static class Scene {
 		make("imgWhite", null).AddComponent<Image>();
 		GameObject camera = make("MyCamera", null);
 		camera.AddComponent<MyCamera>().wallPaper = new GameObject[0];
-		make("Camera", camera).AddComponent<Camera>();
+		make("Camera", camera).AddComponent<Camera>().fieldOfView = 30;
 		make("Common", null).AddComponent<Common>();
 		make("Purchaser", null).AddComponent<Purchaser>();
 		GameObject photonMenu = make("PhotonMenu", null);

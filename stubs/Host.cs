@@ -195,7 +195,7 @@ namespace UnityEngine
 		}
 		internal static void EnsureStarted(MonoBehaviour b)
 		{
-			if (b.started || !Live(b)) return;
+			if (b.started || !Live(b) || Pending(b)) return;
 			if (!b.awoken) DoAwake(b, true);
 			b.started = true;
 			object r = Call(b, "Start", null);
@@ -284,6 +284,16 @@ namespace UnityEngine
 		{
 			if (Object.IsNull(o) || o is Transform) return;
 			pending.Add(o);
+		}
+
+		// a behaviour destroyed before its first frame never starts, as in Unity
+		static bool Pending(MonoBehaviour b)
+		{
+			if (pending.Count == 0) return false;
+			if (pending.Contains(b)) return true;
+			for (Transform t = b._go._transform; t != null; t = t._parent)
+				if (pending.Contains(t._go)) return true;
+			return false;
 		}
 
 		internal static void FlushDestroy()

@@ -46,6 +46,7 @@ namespace UnityEngine
 		internal Transform _transform;
 		internal List<Component> comps = new List<Component>();
 		internal bool _active = true, inScene, placeholder;
+		public int layer;
 
 		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, true) { }
@@ -84,6 +85,10 @@ namespace UnityEngine
 			Component c = (Component)Activator.CreateInstance(type, true);
 			c._go = this;
 			comps.Add(c);
+			// the editor serializes a script's public strings as "", never null
+			if (!IsEngineType(type))
+				foreach (FieldInfo f in type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+					if (f.FieldType == typeof(string) && f.GetValue(c) == null) f.SetValue(c, "");
 			if (inScene)
 			{
 				World.AddBehaviour(c as MonoBehaviour);
@@ -340,6 +345,7 @@ namespace UnityEngine
 			made.Add(g);
 			g._active = src._active;
 			g.placeholder = src.placeholder;
+			g.layer = src.layer;
 			map[src] = g;
 			Transform st = src._transform, gt = g._transform;
 			map[st] = gt;

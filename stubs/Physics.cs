@@ -263,6 +263,7 @@ namespace UnityEngine
 			float best = float.PositiveInfinity;
 			foreach (Collider c in Colliders(false))
 			{
+				if ((layerMask & (1 << c.gameObject.layer)) == 0) continue;
 				SphereCollider s = c as SphereCollider;
 				float t = s != null ? RaySphere(ray.origin, ray.direction, s.bounds.center, s.WorldRadius) : RayBox(ray.origin, ray.direction, c.bounds);
 				if (t >= 0 && t <= maxDistance && t < best)
