@@ -9,6 +9,15 @@ using UnityEngine.UI;
 
 public static class Commands {
 	public static bool Run(string line, Action<string> output) {
+		try {
+			return run(line, output);
+		} catch (Exception e) {
+			output("bad command: " + line.Trim() + " (" + e.Message + ")");
+			return true;
+		}
+	}
+
+	static bool run(string line, Action<string> output) {
 		string[] w = line.Trim().Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		if (w.Length == 0) return true;
 		switch (w[0]) {
@@ -110,9 +119,10 @@ public static class Commands {
 	}
 
 	static void status(Action<string> output) {
-		output(string.Format(CultureInfo.InvariantCulture, "state {0} frame {1} stage {2} difficulty {3} coins {4} continues {5} power {6} ammo {7} checkpoint {8}{9}",
+		output(string.Format(CultureInfo.InvariantCulture, "state {0} frame {1} stage {2} difficulty {3} coins {4} continues {5} power {6} ammo {7} checkpoint {8} xp {9:0} level {10}{11}",
 			stateName(GameUI.state), GameUI.stateFrame, GameUI.mapID, GameUI.difficulty, GameUI.myCoin, GameUI.myContinue,
-			GameUI.powerLv, GameUI.myAmmo, GameUI.checkPointID, GameUI.isPaused ? " paused" : ""));
+			GameUI.powerLv, GameUI.myAmmo, GameUI.checkPointID, GameUI.charXP[GameUI.myCharID], GameUI.charLevel[GameUI.myCharID],
+			GameUI.isPaused ? " paused" : ""));
 		output("camera " + v(MapManager.targetCamPos) + " bound " + (GameUI.camBound ? GameUI.camBound.name : "none"));
 		int objects = 0;
 		foreach (DictionaryEntry e in MapManager.objectMap) {

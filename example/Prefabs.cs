@@ -4,34 +4,71 @@ using System;
 using UnityEngine;
 
 public static class Prefabs {
-	static string[] spawnNames = { "itemcoin10", "hpbar", "levelup", "skybreakerexplosion", "itemrespawn", "itemcoin25", "itemcoin100", "itemcoin250" };
+	static string[] spawnNames = { "itemcoin10", "hpbar", "levelup", "explosion", "itemrespawn", "itemcoin25", "itemcoin100", "itemcoin250" };
 	static string[] charNames = { "otis", "ben", "angelica", "bigted", "yolo", "paul" };
+	// Weapon.Start takes a pet's type from the end of its name, in petType order
+	static string[] petNames = { "petfree", "petlaser", "petbomber", "pethoming", "petregen", "petspinning", "pettrail", "petrapid", "pet8", "pet9" };
 
 	public static void fill(MapManager map) {
 		map.weaponList = new GameObject[82];
 		for (int i = 0; i < map.weaponList.Length; i++) {
-			map.weaponList[i] = prefab(i == 25 ? "weaponclear" : "weapon" + i, typeof(Weapon));
+			map.weaponList[i] = Host.MakePrefab(weapon(i == Weapon.weaponClear ? "weaponclear" : "weapon" + i));
 		}
 		map.spawnList = new GameObject[spawnNames.Length];
 		for (int i = 0; i < spawnNames.Length; i++) {
-			Type script = spawnNames[i].StartsWith("item") ? typeof(Pickup) : spawnNames[i] == "hpbar" ? typeof(HPBar) : null;
-			map.spawnList[i] = prefab(spawnNames[i], script);
+			string n = spawnNames[i];
+			map.spawnList[i] = Host.MakePrefab(n.StartsWith("item") ? pickup(n) : n == "hpbar" ? hpBar() : new GameObject(n));
 		}
 		map.fxList = new GameObject[4];
-		for (int i = 0; i < map.fxList.Length; i++) map.fxList[i] = prefab("fx" + i, null);
+		for (int i = 0; i < map.fxList.Length; i++) map.fxList[i] = Host.MakePrefab(new GameObject("fx" + i));
 		map.charList = new GameObject[charNames.Length];
-		for (int i = 0; i < charNames.Length; i++) map.charList[i] = prefab("char" + charNames[i], typeof(Player));
-		map.petList = new GameObject[GameUI.MAX_PET_ID];
-		for (int i = 0; i < map.petList.Length; i++) map.petList[i] = prefab("pet" + i, typeof(Weapon));
+		for (int i = 0; i < charNames.Length; i++) map.charList[i] = Host.MakePrefab(ship("char" + charNames[i]));
+		map.petList = new GameObject[petNames.Length];
+		for (int i = 0; i < petNames.Length; i++) map.petList[i] = Host.MakePrefab(weapon(petNames[i]));
 	}
 
-	public static GameObject prefab(string name, Type script) {
+	// a body: the script, a Rigidbody moved by the script (no gravity) and a collider
+	public static GameObject body(string name, Type script, bool trigger) {
 		GameObject obj = new GameObject(name);
-		if (script != null) {
-			obj.AddComponent<Rigidbody>();
-			obj.AddComponent<SphereCollider>();
-			obj.AddComponent(script);
-		}
-		return Host.MakePrefab(obj);
+		obj.AddComponent<Rigidbody>().useGravity = false;
+		obj.AddComponent<SphereCollider>().isTrigger = trigger;
+		obj.AddComponent(script);
+		return obj;
+	}
+
+	public static GameObject part(string name, GameObject parent, Type component) {
+		GameObject obj = new GameObject(name);
+		obj.transform.parent = parent.transform;
+		obj.transform.localPosition = Vector3.zero;
+		if (component != null) obj.AddComponent(component);
+		return obj;
+	}
+
+	// a shot, a super or a pet: its sprite and model are objLink 0 and 1
+	static GameObject weapon(string name) {
+		GameObject obj = body(name, typeof(Weapon), true);
+		obj.GetComponent<Weapon>().objLink = new GameObject[] { part("sprite", obj, typeof(SpriteRenderer)), part("model", obj, typeof(MeshRenderer)) };
+		return obj;
+	}
+
+	public static GameObject pickup(string name) {
+		GameObject obj = body(name, typeof(Pickup), true);
+		if (name.EndsWith("respawn")) part("txtName", obj, typeof(TextMesh));
+		return obj;
+	}
+
+	static GameObject hpBar() {
+		GameObject obj = new GameObject("hpbar");
+		obj.AddComponent<HPBar>();
+		part("txtname", obj, typeof(TextMesh));
+		part("fill", obj, typeof(SpriteRenderer));
+		return obj;
+	}
+
+	static GameObject ship(string name) {
+		GameObject obj = body(name, typeof(Player), false);
+		obj.AddComponent<Animation>();
+		part("model", obj, typeof(MeshRenderer));
+		return obj;
 	}
 }

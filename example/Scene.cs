@@ -10,23 +10,25 @@ using UnityEngine.UI;
 public static class Scene {
 	static Dictionary<FieldInfo, object> initialStatics;
 
-	// the buttons of each screen prefab: "path=handler[:arg]", bound as the prefab binds them
+	// the buttons of each screen prefab: "path=handler[:arg]", bound as the prefab binds them; a bare "path" is a plain object (txt* with a Text)
 	static string[] titleButtons = { "btnstart=btnStart", "btnMulti=btnMulti", "btnOptions=btnOptions", "btnGetCoins=btnShop",
-		"uiTitle/btnNormal=btnNormal", "uiTitle/btnHard=btnHard", "uiTitle/btnGamer=btnGamer" };
+		"uiTitle/btnNormal=btnNormal", "uiTitle/btnHard=btnHard", "uiTitle/btnGamer=btnGamer", "upgradeIcon", "imageRemote" };
 	static string[] optionButtons = { "btnQuality0=btnFast", "btnQuality1=btnGood", "btnQuality2=btnBest", "btnSensitivity1=btnSensitivity1",
 		"btnSensitivity2=btnSensitivity2", "btnSensitivity3=btnSensitivity3", "btnLeft=btnLeft", "btnRight=btnRight", "btnSFXon=btnSFXOn",
 		"btnSFXoff=btnSFXOff", "btnMusicOn=btnMusicOn", "btnMusicOff=btnMusicOff", "btnBack=btnBackOptions" };
 	static string[] stageButtons = { "btnBack=btnBackStageSelect", "btnLaunch=btnSelectStage", "btnEnd=btnEnd",
-		"tsuistageselect/popupStageLocked/btnOK=btnPopupFinish", "tsuistageselect/popupEndingLocked/btnOK=btnPopupFinish" };
+		"tsuistageselect/popupStageLocked/btnOK=btnPopupFinish", "tsuistageselect/popupEndingLocked/btnOK=btnPopupFinish",
+		"txtStageName", "txtStageDesc", "camerastageselect" };
 	static string[] charButtons = { "btnBack=btnBackCharSelect", "btnLaunch=btnLaunch", "btnShop=btnShop", "btnHelp=btnHelp",
 		"btnBuyHealth=btnBuy:0", "btnBuyWeapon=btnBuy:1", "btnBuyAmmo=btnBuy:2", "btnCharBuy=btnCharBuy",
 		"tsuicharselect/petlayer/petslot0=btnPetSlot:0", "tsuicharselect/petlayer/petslot1=btnPetSlot:1",
 		"tsuicharselect/popupUnlock/btnYes=btnCharBuyFinish:true", "tsuicharselect/popupUnlock/btnNo=btnCharBuyFinish:false",
 		"tsuicharselect/popupNoMoney/btnYes=btnNoMoneyFinish:true", "tsuicharselect/popupNoMoney/btnNo=btnNoMoneyFinish:false",
 		"tsuicharselect/popupUpgradeHealth/btnYes=btnBuyFinish:true", "tsuicharselect/popupUpgradeWeapon/btnYes=btnBuyFinish:true",
-		"tsuicharselect/popupUpgradeAmmo/btnYes=btnBuyFinish:true" };
-	static string[] shopButtons = { "btnBack=btnShopBack", "tsuistore/btn1dollar=btnPurchaseCoin:1", "tsuistore/popupConnecting/btnOK=btnPopupFinish" };
-	static string[] helpButtons = { "tsuihelp/btnBack=btnHelpBack" };
+		"tsuicharselect/popupUpgradeAmmo/btnYes=btnBuyFinish:true", "txtCoins" };
+	static string[] shopButtons = { "btnBack=btnShopBack", "tsuistore/btn1dollar=btnPurchaseCoin:1", "tsuistore/popupConnecting/btnOK=btnPopupFinish",
+		"txtCoins", "txtHearts" };
+	static string[] helpButtons = { "tsuihelp/btnBack=btnHelpBack", "scroll" };
 	static string[] gameButtons = { "btnPause=btnPause" };
 	static string[] pauseButtons = { "btnResume=btnResume", "btnQuit=btnQuit" };
 	static string[] continueButtons = { "btnContinue=btnContinue", "btnEarn=btnEarn", "btnDontContinue=btnDontContinue",
@@ -106,6 +108,11 @@ public static class Scene {
 		root.AddComponent<UICanvases>();
 		foreach (string b in buttons) {
 			string[] parts = b.Split('=');
+			if (parts.Length == 1) {
+				GameObject obj = path(root, b);
+				if (obj.name.StartsWith("txt")) obj.AddComponent<Text>();
+				continue;
+			}
 			string[] call = parts[1].Split(':');
 			bind(path(root, parts[0]), call[0], call.Length > 1 ? call[1] : null);
 		}

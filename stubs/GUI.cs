@@ -56,7 +56,7 @@ namespace UnityEngine
 		public static GUISkin skin;
 		internal static string pendingType, typing;
 		internal static Vector2? click;
-		internal static List<string> drawn = new List<string>();
+		public static List<string> drawn = new List<string>();   // what the last Repaint pass drew: "Button \"text\" at (rect)" (the example prints the lobby from it)
 		static bool repaint { get { return Event.current.type == EventType.Repaint; } }
 
 		internal static void Reset()

@@ -12,7 +12,7 @@ public static class Game {
 
 	// a new saved record: an empty PlayerPrefs file of this test's own
 	public static void NewRecord() {
-		string file = Path.Combine(Path.GetTempPath(), "toonshooters2-tests", "playerprefs.txt");
+		string file = Path.Combine(Path.GetTempPath(), "toonshooters2-tests-" + Environment.ProcessId, "playerprefs.txt");
 		Directory.CreateDirectory(Path.GetDirectoryName(file));
 		File.Delete(file);
 		Environment.SetEnvironmentVariable("PLAYERPREFS_PATH", file);

@@ -312,6 +312,10 @@ public class Common : MonoBehaviour {
 				MapManager.removeObject(id);
 				GameObj g = MapManager.spawnPlayer(id, (string)c[1], Convert.ToInt32(c[2]));
 				g.level = Convert.ToInt32(c[3]);
+				// a new ship there: mine is announced back, so one who joins a running stage sees it too
+				if (Player.GetMyPlayer().hp > 0) {
+					instance.sendSpawnPlayer(getMyPlayerID(), PhotonNetwork.playerName);
+				}
 			}
 		}
 		if (code == E_REMOVE) {

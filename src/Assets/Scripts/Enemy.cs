@@ -226,7 +226,9 @@ public partial class Enemy : GameObj {
 		}
 		pos = transform.position;
 		if (!isAwake) {
-			if (!isSpawn && pos.x > MapManager.targetCamPos.x + MapManager.camRangeX) {
+			// ahead of the screen in the scroll's direction: wait for the camera
+			float ahead = MapManager.scrollVel.x < 0 ? MapManager.targetCamPos.x - pos.x : pos.x - MapManager.targetCamPos.x;
+			if (!isSpawn && ahead > MapManager.camRangeX) {
 				return;
 			}
 			wake();

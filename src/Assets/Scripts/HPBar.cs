@@ -12,7 +12,7 @@ public class HPBar : MonoBehaviour {
 		}
 	}
 
-	void FixedUpdate() {
+	void LateUpdate() {
 		if (!targetObj) {
 			Destroy(gameObject);
 			return;

@@ -13,7 +13,7 @@ public class MyCamera : MonoBehaviour {
 	}
 
 	// during a stage the camera looks along +z at targetCamPos from offsetZ away
-	void FixedUpdate() {
+	void LateUpdate() {
 		if (!MapManager.objMap) {
 			return;
 		}

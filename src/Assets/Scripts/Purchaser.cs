@@ -31,13 +31,13 @@ public class Purchaser : MonoBehaviour {
 	}
 
 	public void RestorePurchases() {
+		closeOverlay();
 		foreach (string productId in AppStore.Restore()) {
 			if (productId == "toonshooters2upgradepack") {
 				grant(productId);
+				GameUI.saveRecord();
 			}
 		}
-		closeOverlay();
-		GameUI.saveRecord();
 	}
 
 	void grant(string productId) {

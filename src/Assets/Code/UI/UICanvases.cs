@@ -125,6 +125,7 @@ public class UICanvases : MonoBehaviour
 	{
 		Common.PlayForcedSound("click");
 		if(GameUI.difficulty < 1f) GameUI.difficulty += .5f;
+		if(!GameUI.isMulti) GameUI.saveRecordID = (int)(GameUI.difficulty*2);
 		GameUI.setState(GameUI.ST_STAGESELECT);
 	}
     
@@ -626,6 +627,7 @@ public class UICanvases : MonoBehaviour
             		popup.transform.Find("txtDesc").GetComponent<Text>().text = GameUI.getCharShortDescription(GameUI.selectedCharID);
 			popup.transform.Find("imageChar").GetComponent<Image>().overrideSprite = Resources.Load<Sprite>("uichar"+GameUI.getCharMapName(GameUI.selectedCharID));
 			popupType = 0;
+			tempPetID = -1;
 			GameUI.setOverlay(popup, "btnYes");
         }
         else
