@@ -132,7 +132,15 @@ public static class Commands {
 			string kind = obj is Player ? "player" : obj is Enemy ? (obj.isBoss ? "boss" : "enemy") : null;
 			if (kind != null) output(string.Format(CultureInfo.InvariantCulture, "{0} {1} {2} hp {3:0}/{4:0} at {5}", kind, e.Key, obj.name, obj.hp, obj.maxHP, v(obj.transform.position)));
 		}
-		output("objects " + objects);
+		int shots = 0, enemyShots = 0, pets = 0;
+		foreach (GameObject g in Host.All()) {
+			Weapon w = g.GetComponent<Weapon>();
+			if (!w || !g.activeInHierarchy) continue;
+			if (g.name.StartsWith("pet")) pets++;
+			else if (w.teamID == 2) enemyShots++;
+			else shots++;
+		}
+		output("objects " + objects + " shots " + shots + " enemy shots " + enemyShots + " pets " + pets);
 		Peers.Status(output);
 	}
 }

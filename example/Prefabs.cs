@@ -20,7 +20,11 @@ public static class Prefabs {
 			map.spawnList[i] = Host.MakePrefab(n.StartsWith("item") ? pickup(n) : n == "hpbar" ? hpBar() : new GameObject(n));
 		}
 		map.fxList = new GameObject[4];
-		for (int i = 0; i < map.fxList.Length; i++) map.fxList[i] = Host.MakePrefab(new GameObject("fx" + i));
+		for (int i = 0; i < map.fxList.Length; i++) {
+			GameObject fx = new GameObject("fx" + i);
+			fx.AddComponent<Expire>();
+			map.fxList[i] = Host.MakePrefab(fx);
+		}
 		map.charList = new GameObject[charNames.Length];
 		for (int i = 0; i < charNames.Length; i++) map.charList[i] = Host.MakePrefab(ship("char" + charNames[i]));
 		map.petList = new GameObject[petNames.Length];
@@ -70,5 +74,14 @@ public static class Prefabs {
 		obj.AddComponent<Animation>();
 		part("model", obj, typeof(MeshRenderer));
 		return obj;
+	}
+}
+
+// an effect's particles play out and the effect goes, as the effect prefabs' particle systems do
+public class Expire : MonoBehaviour {
+	public int frames = 60;
+
+	void FixedUpdate() {
+		if (--frames <= 0) Destroy(gameObject);
 	}
 }

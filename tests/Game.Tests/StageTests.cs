@@ -110,13 +110,15 @@ public class StageTests {
 		pickUp(p, "itemcoin100");
 		Assert.Equal(coins + 110, GameUI.myCoin);
 		p.hp = 40;
+		Game.Run("frames 1");
+		Assert.Equal(0.4f, p.objHPBar.transform.Find("fill").localScale.x, 3);
 		pickUp(p, "itemheartsmall");
 		Assert.Equal(60, p.hp);
 		pickUp(p, "itemheart");
 		Assert.Equal(100, p.hp);
 		pickUp(p, "itemheart");
 		Assert.Equal(p.maxHP, p.hp);
-		Assert.Contains("objects 1", Game.Run("status"));
+		Assert.Contains(Game.Run("status"), line => line.StartsWith("objects 1 "));
 	}
 
 	[Fact]
