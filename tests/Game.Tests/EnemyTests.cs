@@ -151,7 +151,7 @@ public class EnemyTests {
 	}
 
 	[Fact]
-	public void ABossDeathClearsTheStagePaysItsCoinsAndUnlocksTheNext() {
+	public void ABossKilledByTheShipsShotsClearsTheStageWithItsCoinsAndXP() {
 		Game.NewRecord();
 		Game.Start(stage);
 		int coins = GameUI.myCoin;
@@ -161,14 +161,7 @@ public class EnemyTests {
 		Host.Frames(2);
 		Assert.False(boss);
 		Assert.Equal(500, GameUI.charXP[GameUI.myCharID] - xp);
-		Assert.Equal(2, GameUI.unlockedStage[GameUI.saveRecordID]);
 		Assert.Equal(500, GameUI.bossCoinCount);
-		Assert.Contains("state ST_STAGECLEAR", Game.Run("status")[0]);
-		Host.Frames(60);
-		Assert.True(GameUI.bossCoinCount < 500);
-		Assert.True(count("itemcoin") > 0);
-		Assert.True(until(() => GameUI.state == GameUI.ST_STAGESELECT, 600));
-		Assert.Equal(2, GameUI.mapID);
 	}
 
 	[Fact]

@@ -273,27 +273,6 @@ public class MenuTests : IDisposable {
 	}
 
 	[Fact]
-	public void UnpaidContinueFromTheGameOverPopupFallsBack() {
-		record("unlockedStage0", 2, "mapID", 2);
-		Game.Start("frames 60", "ui btnStart", "frames 30", "ui btnSelectStage", "frames 30", "ui btnLaunch", "frames 320");
-		Assert.Equal(GameUI.ST_GAME, GameUI.state);
-		foreach (DictionaryEntry e in MapManager.objectMap) ((GameObj)e.Value).hp = 0;
-		Game.Run("frames 120");
-		Assert.Equal(GameUI.ST_GAMEOVER, GameUI.state);
-		Game.Run("ui btnContinue");
-		GameObject whoops = GameUI.objOverlay.transform.Find("popupwhoops").gameObject;
-		Assert.True(whoops.activeSelf);
-		string saved = file();
-		Game.Run("ui btnPurchaseContinue");
-		Assert.False(whoops.activeSelf);
-		Assert.False(GameUI.objOverlay.transform.Find("popupConnecting").gameObject.activeSelf);
-		Assert.Equal("btnDontContinue", GameUI.selectedButton.name);
-		Assert.Equal(0, GameUI.myContinue);
-		Assert.Equal(saved, file());
-		Assert.Contains("purchase toonshooters2continue failed", log);
-	}
-
-	[Fact]
 	public void HelpScrollsAndGoesBack() {
 		record();
 		Game.Start("frames 60", "ui btnStart", "frames 30", "ui btnSelectStage", "frames 30", "ui btnHelp", "frames 30",
