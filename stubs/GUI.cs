@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8, Used = 12 }
+	public enum EventType { Repaint = 7, Layout = 8 }
 
 	public class Event
 	{
@@ -12,13 +12,11 @@ namespace UnityEngine
 		public static Event current = new Event { type = EventType.Layout };
 	}
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
+	public enum TextAnchor { UpperCenter = 1 }
 
 	public class GUIStyleState
 	{
 		public Color textColor = Color.black;
-		public Texture2D background;
 	}
 
 	public class GUIStyle
@@ -26,24 +24,14 @@ namespace UnityEngine
 		public string name = "";
 		public Font font;
 		public int fontSize;
-		public FontStyle fontStyle;
 		public TextAnchor alignment;
-		public bool wordWrap;
 		public GUIStyleState normal = new GUIStyleState();
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other)
-		{
-			name = other.name; font = other.font; fontSize = other.fontSize; fontStyle = other.fontStyle; alignment = other.alignment; wordWrap = other.wordWrap;
-			normal = new GUIStyleState { textColor = other.normal.textColor, background = other.normal.background };
-		}
 		public static implicit operator GUIStyle(string name) { return new GUIStyle { name = name }; }
-		public static GUIStyle none { get { return new GUIStyle(); } }
 	}
 
 	public class GUISkin : Object
 	{
-		public Font font;
-		public GUIStyle label = new GUIStyle(), button = new GUIStyle(), textField = new GUIStyle(), box = new GUIStyle();
 	}
 
 	public sealed class GUILayoutOption { }
@@ -52,7 +40,6 @@ namespace UnityEngine
 	{
 		public static Color color = Color.white, backgroundColor = Color.white, contentColor = Color.white;
 		public static bool changed, enabled = true;
-		public static int depth;
 		public static GUISkin skin;
 		internal static string pendingType, typing;
 		internal static Vector2? click;
@@ -107,16 +94,10 @@ namespace UnityEngine
 		public static bool Button(Rect position, string text, GUIStyle style) { return Button(position, text); }
 		public static bool Button(Rect position, Texture image) { Draw("Button", position, image == null ? "" : image.name); return Hit(position); }
 		public static bool Button(Rect position, Texture image, GUIStyle style) { return Button(position, image); }
-		public static void Label(Rect position, string text) { Draw("Label", position, text); }
 		public static void Label(Rect position, string text, GUIStyle style) { Draw("Label", position, text); }
-		public static void Label(Rect position, Texture image) { }
-		public static void Box(Rect position, string text) { Draw("Box", position, text); }
 		public static void DrawTexture(Rect position, Texture image) { }
-		public static void SetNextControlName(string name) { }
 		public static void FocusControl(string name) { }
-		public static string TextField(Rect position, string text) { return Field(position, text, "TextField"); }
 		public static string TextField(Rect position, string text, GUIStyle style) { return Field(position, text, "TextField"); }
-		public static string PasswordField(Rect position, string password, char maskChar) { return Field(position, password, "PasswordField"); }
 		public static string PasswordField(Rect position, string password, char maskChar, GUIStyle style) { return Field(position, password, "PasswordField"); }
 		static string Field(Rect position, string text, string what)
 		{
@@ -196,14 +177,6 @@ namespace UnityEngine
 			Rect r = Next(LineHeight);
 			if (Event.current.type == EventType.Repaint) GUI.drawn.Add("Label \"" + text + "\" at " + GUI.Abs(r));
 		}
-		public static bool Button(string text, params GUILayoutOption[] options)
-		{
-			Rect r = Next(LineHeight);
-			if (Event.current.type == EventType.Repaint) GUI.drawn.Add("Button \"" + text + "\" at " + GUI.Abs(r));
-			return GUI.Hit(r);
-		}
-		public static GUILayoutOption Width(float w) { return new GUILayoutOption(); }
-		public static GUILayoutOption Height(float h) { return new GUILayoutOption(); }
 	}
 
 	public static class GUILayoutUtility

@@ -13,7 +13,6 @@ namespace UnityEngine
 	{
 		public static float time, deltaTime = 1f / 60, fixedDeltaTime = 1f / 60, timeScale = 1, unscaledTime;
 		public static int frameCount;
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
 	}
 
 	public class YieldInstruction { }
@@ -22,8 +21,6 @@ namespace UnityEngine
 		internal float seconds;
 		public WaitForSeconds(float seconds) { this.seconds = seconds; }
 	}
-	public class WaitForEndOfFrame : YieldInstruction { }
-	public class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
@@ -103,10 +100,6 @@ namespace UnityEngine
 			if (go._transform._parent != null) go._transform.SetParent(null, true);
 			World.SetInScene(go, false);
 			return go;
-		}
-		public static void Broadcast(string method, params object[] args)
-		{
-			foreach (MonoBehaviour b in World.Snapshot()) World.Message(b, method, args);
 		}
 		public static List<GameObject> Roots()
 		{

@@ -8,13 +8,9 @@ namespace UnityEngine
 {
 	public enum KeyCode
 	{
-		None = 0, Backspace = 8, Tab = 9, Return = 13, Escape = 27, Space = 32,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
-		LeftShift = 304, LeftControl = 306,
-		Mouse0 = 323, Mouse1, Mouse2,
-		JoystickButton0 = 330, JoystickButton1, JoystickButton2, JoystickButton3
+		Alpha1 = 49, Alpha2, Alpha3, Alpha4, Alpha5,
+		A = 97, D = 100, M = 109, N, S = 115, W = 119,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow
 	}
 
 	public static class Input
@@ -52,13 +48,9 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode k) { return held.Contains(k) || down.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
-		public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
 		public static bool GetMouseButton(int b) { return b == 0 && click != null; }
-		public static bool GetMouseButtonDown(int b) { return b == 0 && click != null; }
-		public static bool GetMouseButtonUp(int b) { return false; }
 		public static Vector3 mousePosition { get { return mouse; } }
 		public static string[] GetJoystickNames() { return pad ? new[] { "Pad 1" } : new string[0]; }
-		public static bool anyKey { get { return held.Count > 0 || down.Count > 0 || click != null; } }
 	}
 
 	public static class Screen
@@ -71,25 +63,21 @@ namespace UnityEngine
 	public static class SleepTimeout
 	{
 		public const int NeverSleep = -1;
-		public const int SystemSetting = -2;
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, tvOS = 31 }
+	public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, tvOS = 31 }
 
 	public static class Application
 	{
 		public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
 		public static int targetFrameRate = -1;
-		public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 		public static void OpenURL(string url) { Host.Log("OpenURL: " + url); }
-		public static void Quit() { Host.Log("Application.Quit"); }
 	}
 
 	public static class QualitySettings
 	{
 		public static int level;
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
-		public static void SetQualityLevel(int index) { level = index; }
 		public static int GetQualityLevel() { return level; }
 	}
 
@@ -167,9 +155,6 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue) { object v; return V.TryGetValue(key, out v) && v is float ? (float)v : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { object v; return V.TryGetValue(key, out v) && v is string ? (string)v : defaultValue; }
-		public static bool HasKey(string key) { return V.ContainsKey(key); }
-		public static void DeleteKey(string key) { if (V.Remove(key)) Save(); }
-		public static void DeleteAll() { V.Clear(); Save(); }
 	}
 
 	public static class Resources
@@ -212,12 +197,12 @@ namespace UnityEngine
 		public static void UnloadUnusedAssets() { }
 	}
 
-	public enum TouchScreenKeyboardType { Default = 0, ASCIICapable, NumbersAndPunctuation, URL, NumberPad, PhonePad, NamePhonePad, EmailAddress }
+	public enum TouchScreenKeyboardType { Default = 0, EmailAddress = 7 }
 
 	public class TouchScreenKeyboard
 	{
 		public string text;
-		public bool done, active;
+		public bool done;
 		// The host has no on-screen keyboard: an opened keyboard is at once done with the text the host typed (Host.Type), else empty.
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType type, bool autocorrection, bool multiline, bool secure)
 		{
@@ -258,6 +243,5 @@ namespace Rewired
 		internal Player(int id) { this.id = id; }
 		public bool GetButton(string action) { return id == 0 && (Input.actHeld.Contains(action) || Input.actDown.Contains(action)); }
 		public bool GetButtonDown(string action) { return id == 0 && Input.actDown.Contains(action); }
-		public bool GetButtonUp(string action) { return id == 0 && Input.actUp.Contains(action); }
 	}
 }

@@ -33,10 +33,7 @@ namespace UnityEngine
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
 		public static void Destroy(Object o) { World.Destroy(o); }
-		public static void Destroy(Object o, float t) { World.Destroy(o); }
 
-		public static Object Instantiate(Object original) { return Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Instantiate(original, true, position, rotation); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Instantiate(original, false, Vector3.zero, Quaternion.identity); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Instantiate(original, true, position, rotation); }
 	}
@@ -112,7 +109,6 @@ namespace UnityEngine
 			return c;
 		}
 		public T GetComponent<T>() { return (T)(object)OwnOrBlank(typeof(T)); }
-		public Component GetComponent(Type t) { return OwnOrBlank(t); }
 		public T[] GetComponents<T>()
 		{
 			List<T> r = new List<T>();
@@ -172,11 +168,9 @@ namespace UnityEngine
 		public Transform transform { get { return _go._transform; } }
 		public override string name { get { return _go.name; } set { _go.name = value; } }
 		public T GetComponent<T>() { return _go.GetComponent<T>(); }
-		public Component GetComponent(Type t) { return _go.GetComponent(t); }
 		public T[] GetComponents<T>() { return _go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return _go.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return _go.GetComponentsInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return _go.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return _go.GetComponentInParent<T>(); }
 	}
 
@@ -192,7 +186,6 @@ namespace UnityEngine
 		[NonSerialized] internal bool awoken, started;
 		public static void print(object message) { Debug.Log(message); }
 		public Coroutine StartCoroutine(IEnumerator routine) { return World.StartCoroutine(this, routine); }
-		public void StopAllCoroutines() { World.StopCoroutines(this); }
 	}
 
 	public class Transform : Component, IEnumerable
@@ -229,7 +222,6 @@ namespace UnityEngine
 			Vector3 l = Quaternion.Inverse(rotation) * (p - position), s = lossyScale;
 			return new Vector3(s.x == 0 ? 0 : l.x / s.x, s.y == 0 ? 0 : l.y / s.y, s.z == 0 ? 0 : l.z / s.z);
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
 		public void LookAt(Vector3 target) { LookAt(target, Vector3.up); }
 		public void LookAt(Vector3 target, Vector3 worldUp)
@@ -237,12 +229,8 @@ namespace UnityEngine
 			Vector3 d = target - position;
 			if (d.sqrMagnitude > 1e-10f) rotation = Quaternion.LookRotation(d, worldUp);
 		}
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void Rotate(Vector3 euler) { _lrot = _lrot * Quaternion.Euler(euler); }
-		public void Translate(Vector3 d) { position = position + rotation * d; }
 
 		public Transform parent { get { return _parent; } set { SetParent(value, true); } }
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == this) return;
@@ -270,7 +258,6 @@ namespace UnityEngine
 			p._children.Add(this);
 		}
 
-		public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
 		public int childCount { get { return _children.Count; } }
 		public Transform GetChild(int i) { return _children[i]; }
 		public IEnumerator GetEnumerator() { return new List<Transform>(_children).GetEnumerator(); }
@@ -301,12 +288,6 @@ namespace UnityEngine
 				t = found;
 			}
 			return t;
-		}
-		internal Transform FindExisting(string name)
-		{
-			foreach (Transform c in _children)
-				if (!c.destroyed && c._go.name == name) return c;
-			return null;
 		}
 	}
 

@@ -4,8 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
-	public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
+	public enum CollisionFlags { None = 0 }
 
 	public class Rigidbody : Component
 	{
@@ -14,16 +13,7 @@ namespace UnityEngine
 		public bool useGravity = true, isKinematic, freezeRotation;
 		[NonSerialized] internal Vector3? moveTo;
 
-		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public void MovePosition(Vector3 p) { moveTo = p; }
-		public void AddForce(Vector3 f) { AddForce(f, ForceMode.Force); }
-		public void AddForce(Vector3 f, ForceMode mode)
-		{
-			if (mode == ForceMode.Force) velocity += f / mass * Time.fixedDeltaTime;
-			else if (mode == ForceMode.Acceleration) velocity += f * Time.fixedDeltaTime;
-			else if (mode == ForceMode.Impulse) velocity += f / mass;
-			else velocity += f;
-		}
 		public void AddTorque(Vector3 t)
 		{
 			angularVelocity += t / mass * Time.fixedDeltaTime;
@@ -74,7 +64,6 @@ namespace UnityEngine
 	{
 		public Vector3 center;
 		public float radius = 0.5f, height = 2;
-		public bool isGrounded;
 		public Vector3 velocity;
 		public override Bounds bounds { get { return Box(center, new Vector3(radius * 2, Math.Max(height, radius * 2), radius * 2)); } }
 		public CollisionFlags Move(Vector3 motion)
@@ -90,16 +79,13 @@ namespace UnityEngine
 		public GameObject gameObject;
 		public Collider collider;
 		public Rigidbody rigidbody;
-		public Transform transform { get { return gameObject.transform; } }
 	}
 
 	public struct RaycastHit
 	{
 		public float distance;
-		public Vector3 point, normal;
+		public Vector3 point;
 		public Collider collider;
-		public Transform transform { get { return collider == null ? null : collider.transform; } }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
 	}
 
 	public static class Physics
@@ -276,8 +262,6 @@ namespace UnityEngine
 			}
 			return hit.collider != null;
 		}
-		public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance) { return Raycast(ray, out hit, maxDistance, -1); }
-		public static bool Raycast(Ray ray, out RaycastHit hit) { return Raycast(ray, out hit, float.PositiveInfinity, -1); }
 
 		internal static bool Sweep(Rigidbody rb, Vector3 dir, float dist, out RaycastHit hit)
 		{

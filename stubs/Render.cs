@@ -13,25 +13,20 @@ namespace UnityEngine
 
 	public class Texture : Object
 	{
-		public int width = 64, height = 64;
 	}
 	public class Texture2D : Texture
 	{
 		public Texture2D() { }
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
 	}
 	public class Sprite : Object
 	{
-		public Texture2D texture;
 	}
 	public class Font : Object { }
 	public class AudioClip : Object
 	{
-		public float length = 1;
 	}
 	public class AnimationClip : Object
 	{
-		public float length = 1;
 	}
 
 	public class Renderer : Component
@@ -57,48 +52,38 @@ namespace UnityEngine
 			set { _materials = value; _own = true; }
 		}
 		public Material material { get { return materials[0]; } set { _materials[0] = value; _own = true; } }
-		public Material sharedMaterial { get { return _materials[0]; } set { _materials[0] = value; } }
 		public Bounds bounds { get { return new Bounds(transform.position, Collider.Abs(transform.lossyScale)); } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SpriteRenderer : Renderer
 	{
 		public Color color = Color.white;
-		public Sprite sprite;
 	}
 
 	public class TextMesh : Component
 	{
 		public string text = "";
 		public Color color = Color.white;
-		public int fontSize;
 	}
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView = 60, orthographicSize = 5, nearClipPlane = 0.3f, farClipPlane = 1000;
-		public bool orthographic;
-		public Color backgroundColor = Color.black;
+		public float fieldOfView = 60;
 	}
 
 	public class AnimationState
 	{
 		public string name;
-		public float length = 1, speed = 1, normalizedTime, time, weight = 1;
+		public float length = 1, speed = 1, normalizedTime, time;
 		public bool enabled;
 		public float normalizedSpeed { get { return speed / length; } set { speed = value * length; } }
 	}
 
 	public class Animation : Behaviour
 	{
-		public AnimationClip clip;
-		public bool playAutomatically = true;
 		[NonSerialized] public string lastPlayed;
 		[NonSerialized] bool _playing;
 		[NonSerialized] Dictionary<string, AnimationState> _states;
-		public bool isPlaying { get { return _playing; } }
-		public bool IsPlaying(string name) { return _playing && lastPlayed == name; }
-		public bool Play() { return Play(clip != null ? clip.name : lastPlayed ?? ""); }
 		public bool Play(string animation)
 		{
 			lastPlayed = animation;
@@ -130,8 +115,8 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1, pitch = 1;
-		public bool loop, mute, playOnAwake = true;
+		public float volume = 1;
+		public bool loop;
 		[NonSerialized] public string lastPlayed;
 		[NonSerialized] bool _playing;
 		public bool isPlaying { get { return _playing; } }
@@ -141,7 +126,6 @@ namespace UnityEngine
 			if (clip != null) lastPlayed = clip.name;
 		}
 		public void Stop() { _playing = false; }
-		public void Pause() { _playing = false; }
 		public void PlayOneShot(AudioClip c) { PlayOneShot(c, 1); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) lastPlayed = c.name; }
 	}

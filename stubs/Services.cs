@@ -9,16 +9,11 @@ namespace UnityEngine.Advertisements
 	public class ShowOptions
 	{
 		public Action<ShowResult> resultCallback;
-		public string gamerSid;
 	}
 
 	public static class Advertisement
 	{
-		public static bool isSupported { get { return true; } }
 		public static bool IsReady() { return true; }
-		public static bool IsReady(string placementId) { return true; }
-		public static void Show() { Show(null, null); }
-		public static void Show(string placementId) { Show(placementId, null); }
 		public static void Show(string placementId, ShowOptions options)
 		{
 			Host.Log("Advertisement: " + (placementId ?? "video"));
@@ -29,11 +24,10 @@ namespace UnityEngine.Advertisements
 
 namespace UnityEngine.Analytics
 {
-	public enum AnalyticsResult { Ok, NotInitialized, AnalyticsDisabled, TooManyItems, SizeLimitReached, TooManyRequests, InvalidData, UnsupportedPlatform }
+	public enum AnalyticsResult { Ok }
 
 	public static class Analytics
 	{
-		public static AnalyticsResult CustomEvent(string customEventName) { return CustomEvent(customEventName, null); }
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
 			Host.Log("Analytics: " + customEventName);

@@ -20,7 +20,6 @@ namespace UnityEngine.Events
 		List<UnityAction> calls = new List<UnityAction>();
 
 		public void AddListener(UnityAction call) { calls.Add(call); }
-		public void RemoveAllListeners() { calls.Clear(); }
 		public void Invoke() { foreach (UnityAction a in calls.ToArray()) a(); }
 
 		// Listeners added at run time are not copied by Instantiate, as in Unity: the copy starts with none.
