@@ -4,7 +4,6 @@ using System;
 public class Common : MonoBehaviour {
 	static Common instance;
 	static int frameCount;
-	static System.Random realRnd = new System.Random();
 	static string lastSound;
 	static int lastSoundFrame;
 
@@ -74,7 +73,7 @@ public class Common : MonoBehaviour {
 	}
 
 	public static int RndReal(int n) {
-		return n <= 0 ? 0 : realRnd.Next(n);
+		return n <= 0 ? 0 : UnityEngine.Random.Range(0, n);
 	}
 
 	public static float getDist3(Vector3 v) {
