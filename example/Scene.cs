@@ -189,6 +189,7 @@ public static class Scene {
 		if (value is Array) return ((Array)value).Clone();
 		if (value is ArrayList) return ((ArrayList)value).Clone();
 		if (value is Hashtable) return ((Hashtable)value).Clone();
+		if (value is IList && value.GetType().IsGenericType) return Activator.CreateInstance(value.GetType(), value);
 		return value;
 	}
 }
