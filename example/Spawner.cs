@@ -19,22 +19,22 @@ public static class Spawner {
 		string name = w[1].ToLower();
 		Vector3 at = new Vector3(number(w[2]), number(w[3]), GameUI.camBound.transform.position.z);
 		float hp = w.Length > 4 ? number(w[4]) : 0;
-		GameObject prefab;
+		GameObject obj;
 		Quaternion rot = Quaternion.identity;
 		if (name.StartsWith("item")) {
-			prefab = Prefabs.pickup(name);
+			obj = Prefabs.pickup(name);
 		} else if (name == "crate") {
-			prefab = Prefabs.body(name, typeof(Breakable), false);
-			prefab.GetComponent<Breakable>().objSpawn = new GameObject[] { Host.MakePrefab(Prefabs.pickup("itemcoin25")) };
+			obj = Prefabs.body(name, typeof(Breakable), false);
+			obj.GetComponent<Breakable>().objSpawn = new GameObject[] { Host.MakePrefab(Prefabs.pickup("itemcoin25")) };
 		} else if (Enemy.getType(name) >= 0) {
-			prefab = enemy(name, hp > 0 ? hp : 10);
+			obj = enemy(name, hp > 0 ? hp : 10);
 			rot = Quaternion.Euler(0, -90, 0);
 		} else {
 			output("spawn: unknown " + name);
 			return;
 		}
-		GameObject obj = (GameObject)UnityEngine.Object.Instantiate(Host.MakePrefab(prefab), at, rot);
-		obj.name = name;
+		obj.transform.position = at;
+		obj.transform.rotation = rot;
 		obj.transform.parent = MapManager.rootRoom.transform;
 		output(string.Format(CultureInfo.InvariantCulture, "spawned {0} at ({1:0.0}, {2:0.0}){3}", name, at.x, at.y, hp > 0 ? " hp " + hp : ""));
 	}
