@@ -57,6 +57,13 @@ public class EndTests {
 	}
 
 	[Fact]
+	public void ATryStartedAfterAQuitDuringTheFlyInHasItsShip() {
+		start("", "frames 60", "ui btnStart", "frames 10", "ui btnSelectStage", "frames 10", "ui btnLaunch", "frames 160",
+			"ui btnPause", "frames 5", "ui btnQuit", "frames 30", "ui btnSelectStage", "frames 10", "ui btnLaunch", "frames 400");
+		Assert.Contains(Game.Run("status"), l => l.StartsWith("player p1 "));
+	}
+
+	[Fact]
 	public void ThePadsPauseActionPausesAndItsButtonsQuit() {
 		start("", launch);
 		Game.Run("pad connect", "frames 70", "button PAUSE down", "frames 1", "button PAUSE up", "frames 5");

@@ -90,10 +90,16 @@ public class MapManager : MonoBehaviour {
 		return b.name.Length > 11 && int.TryParse(b.name.Substring(11), out id) ? id : 0;
 	}
 
-	// the stage goes at the end of this frame (objects still running this frame may use it)
+	// the stage and every registered object go at the end of this frame (objects still running this frame may use them)
 	public static void removeRooms() {
 		if (rootRoom) {
 			Destroy(rootRoom);
+		}
+		foreach (object o in objectMap.Values) {
+			GameObj g = o as GameObj;
+			if (g) {
+				Destroy(g.gameObject);
+			}
 		}
 		objectMap.Clear();
 		bounds.Clear();
