@@ -43,9 +43,7 @@ public static class Commands {
 			Host.Type(line.Trim().Substring(4).Trim());
 			break;
 		case "ui":
-			UICanvases target = current();
-			if (target == null) output("no screen");
-			else call(target, w[1], w.Length > 2 ? w[2] : null);
+			ui(w[1], w.Length > 2 ? w[2] : null, output);
 			break;
 		case "text":
 			output(w[1] + ": " + text(w[1]));
@@ -78,6 +76,25 @@ public static class Commands {
 			foreach (UICanvases c in root.GetComponentsInChildren<UICanvases>()) found = c;
 		}
 		return found;
+	}
+
+	// a handler that a screen's button is bound to is reached only by a click on such a button on show, as a player's would
+	static void ui(string method, string arg, Action<string> output) {
+		if (Scene.bound.Contains(method)) {
+			foreach (GameObject g in Host.All()) {
+				Bind b = g.GetComponent<Bind>();
+				Button button = g.GetComponent<Button>();
+				if (b && b.method == method && b.arg == arg && button.isActiveAndEnabled && button.interactable) {
+					button.onClick.Invoke();
+					return;
+				}
+			}
+			output("no button for " + method + (arg == null ? "" : " " + arg) + " on show");
+			return;
+		}
+		UICanvases target = current();
+		if (target == null) output("no screen");
+		else call(target, method, arg);
 	}
 
 	public static void call(UICanvases target, string method, string arg) {
@@ -118,11 +135,22 @@ public static class Commands {
 		return string.Format(CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0})", p.x, p.y);
 	}
 
+	// the overlay on show, with the popups on show inside it
+	static string overlay(GameObject obj) {
+		if (!obj || !obj.activeInHierarchy) return "none";
+		string s = obj.name;
+		foreach (Transform t in obj.GetComponentsInChildren<Transform>()) {
+			if (t != obj.transform && t.name.StartsWith("popup")) s += " " + t.name;
+		}
+		return s;
+	}
+
 	static void status(Action<string> output) {
 		output(string.Format(CultureInfo.InvariantCulture, "state {0} frame {1} stage {2} difficulty {3} coins {4} continues {5} power {6} ammo {7} checkpoint {8} xp {9:0} level {10}{11}",
 			stateName(GameUI.state), GameUI.stateFrame, GameUI.mapID, GameUI.difficulty, GameUI.myCoin, GameUI.myContinue,
 			GameUI.powerLv, GameUI.myAmmo, GameUI.checkPointID, GameUI.charXP[GameUI.myCharID], GameUI.charLevel[GameUI.myCharID],
 			GameUI.isPaused ? " paused" : ""));
+		output("overlay " + overlay(GameUI.objOverlay) + " selected " + (GameUI.selectedButton ? GameUI.selectedButton.name : "none"));
 		output("camera " + v(MapManager.targetCamPos) + " bound " + (GameUI.camBound ? GameUI.camBound.name : "none"));
 		int objects = 0;
 		foreach (DictionaryEntry e in MapManager.objectMap) {

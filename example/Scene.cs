@@ -9,6 +9,7 @@ using UnityEngine.UI;
 
 public static class Scene {
 	static Dictionary<FieldInfo, object> initialStatics;
+	public static HashSet<string> bound = new HashSet<string>();	// the handlers that some screen's button is bound to
 
 	// the buttons of each screen prefab: "path=handler[:arg]", bound as the prefab binds them; a bare "path" is a plain object (txt* with a Text)
 	static string[] titleButtons = { "btnstart=btnStart", "btnMulti=btnMulti", "btnOptions=btnOptions", "btnGetCoins=btnShop",
@@ -120,8 +121,8 @@ public static class Scene {
 			for (int i = 1; i <= 10; i++) bind(path(root, "btnStage" + i), "btnStage", "" + i);
 		}
 		if (name == "objCharSelect") {
-			for (int i = 0; i < GameUI.MAX_CHAR_ID; i++) bind(path(root, "tsuicharselect/uichar" + i), "btnChar", "" + i);
-			for (int i = 0; i < GameUI.MAX_PET_ID; i++) bind(path(root, "tsuicharselect/petlayer/uistatboxpet" + i), "btnPet", "" + i);
+			for (int i = 0; GameUI.getCharName(i) != "No Name"; i++) bind(path(root, "tsuicharselect/uichar" + i), "btnChar", "" + i);
+			for (int i = 0; GameUI.getPetName(i) != ""; i++) bind(path(root, "tsuicharselect/petlayer/uistatboxpet" + i), "btnPet", "" + i);
 		}
 		return Host.MakePrefab(root);
 	}
@@ -132,6 +133,7 @@ public static class Scene {
 		Bind b = obj.AddComponent<Bind>();
 		b.method = method;
 		b.arg = arg;
+		bound.Add(method);
 	}
 
 	// the ending: its camera with the ships it moves, the dialogue lines and the finish button

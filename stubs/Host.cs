@@ -262,11 +262,23 @@ namespace UnityEngine
 		{
 			int slash = name.IndexOf('/');
 			if (slash == 0) return Find(name.Substring(1));
-			if (slash > 0) return Find(name.Substring(0, slash))._transform.Find(name.Substring(slash + 1))._go;
-			foreach (GameObject g in objects)
-				if (!g.destroyed && g.name == name && g.activeInHierarchy) return g;
+			if (slash > 0)
+			{
+				GameObject parent = Find(name.Substring(0, slash));
+				return parent == null ? null : parent._transform.Find(name.Substring(slash + 1))._go;
+			}
+			// as in Unity, a name that only inactive objects carry gives null; only a name nothing carries gives a placeholder
 			GameObject p;
-			if (placeholders.TryGetValue(name, out p) && !p.destroyed) return p;
+			placeholders.TryGetValue(name, out p);
+			bool carried = false;
+			foreach (GameObject g in objects)
+				if (!g.destroyed && g.name == name && g != p)
+				{
+					if (g.activeInHierarchy) return g;
+					carried = true;
+				}
+			if (carried) return null;
+			if (p != null && !p.destroyed) return p;
 			p = new GameObject(name);
 			p.placeholder = true;
 			placeholders[name] = p;

@@ -73,7 +73,7 @@ namespace UnityEngine
 		{
 			bool was = activeInHierarchy;
 			_active = value;
-			if (!was && activeInHierarchy) World.AwakeHierarchy(this);
+			if (!was && activeInHierarchy) World.AwakeHierarchy(this, true);	// as in Unity, at once, even between frames
 		}
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }

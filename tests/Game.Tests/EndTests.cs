@@ -115,6 +115,23 @@ public class EndTests {
 		Assert.Equal(100, Player.GetMyPlayer().hp);
 	}
 
+	// the continue screen by pad: each press, then the overlay and selection that status shows
+	[Fact]
+	public void ThePadMovesOverTheContinueScreenAndItsWhoopsPopupAndClicks() {
+		start("mapID=2 unlockedStage0=2 myContinue=0", launch);
+		hit(Player.GetMyPlayer(), 2);
+		Game.Run("pad connect", "frames 100");
+		Assert.Contains("overlay objContinue(Clone) selected btnContinue", Game.Run("status"));
+		string[] presses = { "DOWN", "UP", "UP", "DOWN", "BtnA", "RIGHT", "LEFT", "BtnA" };
+		string[] shown = { "btnDontContinue", "btnContinue", "btnEarn", "btnContinue", "popupwhoops selected btnYes",
+			"popupwhoops selected btnNo", "popupwhoops selected btnYes", "selected btnDontContinue" };
+		for (int i = 0; i < presses.Length; i++) {
+			Game.Run("button " + presses[i] + " down", "frames 1", "button " + presses[i] + " up", "frames 40");
+			Assert.Contains(Game.Run("status"), l => l.StartsWith("overlay objContinue(Clone) ") && l.EndsWith(" " + shown[i]));
+		}
+		Assert.Equal(GameUI.ST_GAMEOVER, GameUI.state);
+	}
+
 	[Fact]
 	public void DontContinueRestartsTheStageFromTheLastCheckpoint() {
 		start("mapID=2 unlockedStage0=2", launch);

@@ -45,7 +45,7 @@ public class MenuTests : IDisposable {
 
 	[Fact]
 	public void TitleStartsSoloOrCoopOpensOptionsAndRates() {
-		record();
+		record("unlockedStage0", 11);
 		Game.Start("frames 60", "ui btnHard", "ui btnStart", "frames 30");
 		Assert.Equal(GameUI.ST_STAGESELECT, GameUI.state);
 		Assert.False(GameUI.isMulti);
@@ -205,6 +205,8 @@ public class MenuTests : IDisposable {
 		Assert.False(buy.interactable);
 		Assert.Equal("MAX", ui("btnBuyAmmo/txtCost").GetComponent<Text>().text);
 		Assert.True(ui("btnBuyHealth").GetComponent<Button>().interactable);
+		Assert.Equal("no button for btnBuy 2 on show", Game.Run("ui btnBuy 2")[0]);
+		Assert.Null(GameUI.objOverlay);
 	}
 
 	[Fact]

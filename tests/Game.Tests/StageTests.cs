@@ -102,6 +102,18 @@ public class StageTests {
 	}
 
 	[Fact]
+	public void APadsBtnAChargesWhenHeldAndFiresTheSuperWhenTapped() {
+		play();
+		int ammo = GameUI.myAmmo;
+		Game.Run("pad connect", "frames 5", "button BtnA down", "frames 60");
+		Assert.Single(shots(Weapon.fxCharge));
+		Game.Run("button BtnA up", "frames 2");
+		Assert.Single(shots(Weapon.weaponCharge));
+		Game.Run("frames 40", "button BtnA down", "frames 3", "button BtnA up", "frames 2");
+		Assert.Equal(ammo - 1, GameUI.myAmmo);
+	}
+
+	[Fact]
 	public void CoinsAddToMyCoinAndHeartsHealUpToMaxHP() {
 		Player p = play();
 		flyRight(30);

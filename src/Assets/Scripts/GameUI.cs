@@ -1609,7 +1609,7 @@ public class GameUI : MonoBehaviour {
             objUI.transform.Find("txtLv").GetComponent<Text>().text = "Lv." + charLevel[myCharID];
             objUI.transform.Find("xpbar").GetComponent<Image>().fillAmount = charXP[myCharID] / getMaxCharXP(charLevel[myCharID]);
         
-        if (UICanvases.isPressA || Input.GetKey (KeyCode.N) || getButtonPress("btnA")){
+        if (UICanvases.isPressA || Input.GetKey (KeyCode.N) || getButtonPress("BtnA")){
             kPressA++;
         } else if (kPressA < 15 && kPressA > 0) {
             kPressA = -1;
