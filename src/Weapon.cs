@@ -2117,10 +2117,13 @@ public class Weapon : GameObj {
 		{
 			targetObj = MapManager.getClosestEnemy(this);
 			GameObject turret = transform.Find("turret").gameObject;
-			var ang = Mathf.Atan2(targetObj.pos.x - pos.x,targetObj.pos.z - pos.z);
-			var step = 360/8f /180 * Mathf.PI;
-			ang = Mathf.RoundToInt(ang / step) * step;
-			turret.transform.eulerAngles = new Vector3(0,ang * 180 / Mathf.PI,0);
+			if (targetObj)
+			{
+				var ang = Mathf.Atan2(targetObj.pos.x - pos.x,targetObj.pos.z - pos.z);
+				var step = 360/8f /180 * Mathf.PI;
+				ang = Mathf.RoundToInt(ang / step) * step;
+				turret.transform.eulerAngles = new Vector3(0,ang * 180 / Mathf.PI,0);
+			}
 		}
 		if (stateFrame % 120 == 15 || stateFrame % 120 == 25)
 		{

@@ -90,8 +90,8 @@ namespace UnityEngine
 		public static void KeyUp(KeyCode k) { Input.Release(k); }
 		public static void ActionDown(string action) { Input.PressAction(action); }
 		public static void ActionUp(string action) { Input.ReleaseAction(action); }
-		public static void PadConnect() { Input.pad = true; }
-		public static void PadDisconnect() { Input.pad = false; }
+		public static void PadConnect() { Input.pads++; }
+		public static void PadDisconnect() { if (Input.pads > 0) Input.pads--; }
 		public static void Click(float x, float y) { Input.pendingClick = new Vector2(x, y); }
 		public static void Type(string text) { GUI.pendingType = text; }
 		public static void SetResource(string name, Object asset) { Resources.Set(name, asset); }

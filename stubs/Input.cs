@@ -17,7 +17,7 @@ namespace UnityEngine
 	{
 		static HashSet<KeyCode> held = new HashSet<KeyCode>(), pendDown = new HashSet<KeyCode>(), pendUp = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
 		internal static HashSet<string> actHeld = new HashSet<string>(), actPendDown = new HashSet<string>(), actDown = new HashSet<string>(), actPendUp = new HashSet<string>(), actUp = new HashSet<string>();
-		internal static bool pad;
+		internal static int pads;
 		internal static Vector2? pendingClick, click;
 		static Vector3 mouse;
 
@@ -25,7 +25,7 @@ namespace UnityEngine
 		{
 			held.Clear(); pendDown.Clear(); pendUp.Clear(); down.Clear(); up.Clear();
 			actHeld.Clear(); actPendDown.Clear(); actDown.Clear(); actPendUp.Clear(); actUp.Clear();
-			pad = false; pendingClick = null; click = null; mouse = Vector3.zero;
+			pads = 0; pendingClick = null; click = null; mouse = Vector3.zero;
 		}
 		internal static void Press(KeyCode k) { held.Add(k); pendDown.Add(k); }
 		internal static void Release(KeyCode k) { held.Remove(k); pendUp.Add(k); }
@@ -50,7 +50,12 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
 		public static bool GetMouseButton(int b) { return b == 0 && click != null; }
 		public static Vector3 mousePosition { get { return mouse; } }
-		public static string[] GetJoystickNames() { return pad ? new[] { "Pad 1" } : new string[0]; }
+		public static string[] GetJoystickNames()
+		{
+			string[] names = new string[pads];
+			for (int i = 0; i < pads; i++) names[i] = "Pad " + (i + 1);
+			return names;
+		}
 	}
 
 	public static class Screen

@@ -18,7 +18,7 @@ namespace ExitGames.Client.Photon
 	}
 }
 
-public enum PeerState { PeerCreated, ConnectingToMasterserver, JoinedLobby, Joined }
+public enum PeerState { PeerCreated, ConnectingToMasterserver, JoinedLobby, Joined, Disconnecting }
 
 public enum CloudRegionCode { eu, us, asia, jp }
 
@@ -113,6 +113,7 @@ public static class PhotonNetwork
 	static PhotonPlayer local = new PhotonPlayer(true, -1, "");
 	static string nick = "";
 	static int connectFrame = -1;   // frame of a pending ConnectUsingSettings, -1 if none
+	static int disconnectFrame = -1;   // frame of a pending Disconnect, -1 if none
 	static PhotonHandler handler;
 
 	public static bool connected { get; private set; }
@@ -127,7 +128,7 @@ public static class PhotonNetwork
 
 	public static PeerState connectionStateDetailed
 	{
-		get { return connected ? (room != null ? PeerState.Joined : PeerState.JoinedLobby) : connecting ? PeerState.ConnectingToMasterserver : PeerState.PeerCreated; }
+		get { return connected ? (room != null ? PeerState.Joined : PeerState.JoinedLobby) : connecting ? PeerState.ConnectingToMasterserver : disconnectFrame >= 0 ? PeerState.Disconnecting : PeerState.PeerCreated; }
 	}
 
 	public static PhotonPlayer[] playerList
@@ -143,16 +144,21 @@ public static class PhotonNetwork
 
 	public static bool ConnectUsingSettings(string gameVersion)
 	{
-		if (connected || connecting) return false;
+		if (connected || connecting || disconnectFrame >= 0) return false;
 		connectFrame = Host.frame;
 		networkingPeer.ServerAddress = "in-process lobby (" + PhotonServerSettings.PreferredRegion + ")";
 		if (handler == null) handler = new GameObject("PhotonMono").AddComponent<PhotonHandler>();
 		return true;
 	}
 
-	// Called once a frame: a connection asked for in an earlier frame is made.
+	// Called once a frame: a disconnection or a connection asked for in an earlier frame is made, as PUN's are.
 	internal static void Tick()
 	{
+		if (disconnectFrame >= 0 && disconnectFrame != Host.frame)
+		{
+			disconnectFrame = -1;
+			PhotonNetwork.Send("OnDisconnectedFromPhoton");
+		}
 		if (connectFrame < 0 || connectFrame == Host.frame) return;
 		connectFrame = -1;
 		connected = true;
@@ -171,8 +177,7 @@ public static class PhotonNetwork
 		}
 		connected = false;
 		connectFrame = -1;
-		if (r != null) PhotonNetwork.Send("OnLeftRoom");
-		PhotonNetwork.Send("OnDisconnectedFromPhoton");
+		disconnectFrame = Host.frame;
 	}
 
 	public static RoomInfo[] GetRoomList()
@@ -235,7 +240,7 @@ public static class PhotonNetwork
 		local = new PhotonPlayer(true, -1, "");
 		nick = "";
 		connected = false;
-		connectFrame = -1;
+		connectFrame = disconnectFrame = -1;
 		automaticallySyncScene = false;
 		PhotonServerSettings = new ServerSettings();
 		networkingPeer = new ExitGames.Client.Photon.PhotonPeer();
@@ -302,7 +307,7 @@ public static class PhotonHost
 		if (PhotonNetwork.OnEventCall != null) PhotonNetwork.OnEventCall(code, content, p.ID);
 	}
 
-	// The connection is lost: out of the room, disconnected, OnDisconnectedFromPhoton.
+	// The connection is lost: out of the room, disconnected, OnDisconnectedFromPhoton on the next frame.
 	public static void DropConnection()
 	{
 		PhotonNetwork.Disconnect();

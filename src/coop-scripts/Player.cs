@@ -76,6 +76,8 @@ public class Player : GameObj {
 
 
     public override void onCrash(GameObject objWall) { // The player is crushing into something
+        if (isOtherPlayer || invFrame > Common.FrameCount() || GameUI.state == GameUI.ST_STAGECLEAR)
+            return;
         float oldHP = hp;
         hp -= 20 * hurtRatio;
         if (hp <= 0) {
@@ -826,6 +828,8 @@ public class Player : GameObj {
                 doFlyTo ();            
             else if (state == S_FALL)
                 doFall ();
+            else if (state == S_STAND)
+                doStand ();
             else if (state == S_DUMMY)
                 doDummy ();
             else if (state == S_WALKTO)

@@ -295,7 +295,7 @@ public partial class Enemy : GameObj {
 			base.transform.position = pos = pos + MapManager.scrollVel;
 			if (stateFrame%12 == 1){
 				int index = stateFrame/12;
-				if (index < objLink.Length && objLink[index].GetComponent<GameObj>().state != ENEMYWORMPURPLESPIN){
+				if (index < objLink.Length && objLink[index] && objLink[index].GetComponent<GameObj>().state != ENEMYWORMPURPLESPIN){
 					objLink[index].GetComponent<GameObj>().maxHP = (float) (this.maxHP * 0.8);
 					objLink[index].GetComponent<GameObj>().hp = (float) (this.maxHP * 0.8);
 					objLink[index].GetComponent<GameObj>().rndID = ++rndID;
@@ -876,7 +876,7 @@ public partial class Enemy : GameObj {
 				
 				if (diff >= 351){
 					beam.gameObject.SetActive(true);
-					float h = 0.3f - (diff - 400)*0.01f;
+					float h = 0.3f - (diff - 350)*0.01f;
 					if (h < 0){
 						h = 0;
 					}
@@ -1308,11 +1308,11 @@ public partial class Enemy : GameObj {
 					ball.hitOwnWalls = true;
 					ball.transform.LookAt(MyCamera.getInstance().transform.position);
 					while (ball.transform.position.z > MapManager.targetCamPos.z){
-						ball.transform.position -= ball.transform.forward * 0.5f;
+						ball.transform.position += ball.transform.forward * 0.5f;
 						ball.pos = ball.transform.position;
 					}
 					while (ball.transform.position.z < MapManager.targetCamPos.z){
-						ball.transform.position += ball.transform.forward * 0.5f;
+						ball.transform.position -= ball.transform.forward * 0.5f;
 						ball.pos = ball.transform.position;
 					}
 					ball.transform.rotation = base.transform.rotation;
@@ -1565,11 +1565,11 @@ public partial class Enemy : GameObj {
 				obj.transform.position = pos + base.transform.up * 2;
 				obj.transform.LookAt(MyCamera.getInstance().transform.position);
 				while (obj.transform.position.z > MapManager.targetCamPos.z){
-					obj.transform.position -= obj.transform.forward * 0.5f;
+					obj.transform.position += obj.transform.forward * 0.5f;
 					obj.pos = obj.transform.position;
 				}
 				while (obj.transform.position.z < MapManager.targetCamPos.z){
-					obj.transform.position += obj.transform.forward * 0.5f;
+					obj.transform.position -= obj.transform.forward * 0.5f;
 					obj.pos = obj.transform.position;
 				}
 				obj.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
@@ -1593,11 +1593,11 @@ public partial class Enemy : GameObj {
 				obj.transform.position = pos + base.transform.up * 2;
 				obj.transform.LookAt(MyCamera.getInstance().transform.position);
 				while (obj.transform.position.z > MapManager.targetCamPos.z){
-					obj.transform.position -= obj.transform.forward * 0.5f;
+					obj.transform.position += obj.transform.forward * 0.5f;
 					obj.pos = obj.transform.position;
 				}
 				while (obj.transform.position.z < MapManager.targetCamPos.z){
-					obj.transform.position += obj.transform.forward * 0.5f;
+					obj.transform.position -= obj.transform.forward * 0.5f;
 					obj.pos = obj.transform.position;
 				}
 				obj.transform.localScale = new Vector3(0.8f, 0.8f, 0.8f);
@@ -1774,7 +1774,7 @@ public partial class Enemy : GameObj {
 				if (targetPos.y > MapManager.targetCamPos.y + 17){
 					targetPos.y = MapManager.targetCamPos.y - 15 + Common.Rnd(30, this);
 				}
-				if (Common.Rnd(100, this) < 30){
+				if (Common.Rnd(100, this) < 30 && targetObj){
 					targetPos.x = targetObj.pos.x - 10 + Common.Rnd(20, this);
 					targetPos.y = targetObj.pos.y- 15 + Common.Rnd(30, this);
 				}

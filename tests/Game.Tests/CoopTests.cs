@@ -38,11 +38,14 @@ public class CoopTests {
 		Assert.DoesNotContain(lobby, l => l.Contains("dave"));
 		Assert.Equal("Zed", PhotonNetwork.playerName);
 		Assert.Equal("Zed", PlayerPrefs.GetString("playerName"));
-		Game.Run("click 960 380", "frames 2");
+		Game.Run("click 960 380", "frames 3");
 		Assert.Equal(GameUI.ST_LOBBY, GameUI.state);
 		Assert.Equal(1, GameUI.regionID);
 		Assert.True(PhotonNetwork.connected);
 		Assert.Contains("(asia)", PhotonNetwork.ServerAddress);
+		Game.Run("click 1000 600", "frames 30", "ui btnBackStageSelect", "frames 3");
+		Assert.Equal(GameUI.ST_LOBBY, GameUI.state);
+		Assert.True(PhotonNetwork.connected);
 	}
 
 	[Fact]
@@ -149,12 +152,15 @@ public class CoopTests {
 	[InlineData(false)]
 	[InlineData(true)]
 	public void ALostConnectionEndsAtTheTitle(bool inGame) {
-		if (inGame) MyStage("peer drop", "frames 2");
-		else Lobby("peer drop", "frames 2");
+		if (inGame) MyStage();
+		else Lobby();
+		int coins = GameUI.myCoin += 10;
+		Game.Run("peer drop", "frames 2");
 		Assert.Equal(inGame ? GameUI.ST_DISCONNECT : GameUI.ST_DISCONNECTLOBBY, GameUI.state);
 		Game.Run(inGame ? "frames 600" : "ui btnOKPopup", "frames 2");
 		Assert.Equal(GameUI.ST_TITLE, GameUI.state);
 		Assert.False(PhotonNetwork.connected);
+		Assert.Equal(coins, GameUI.myCoin);
 	}
 
 	[Fact]
@@ -221,6 +227,12 @@ public class CoopTests {
 		Game.Run("peer send bob pos p2 " + MapManager.targetCamPos.x + " 2 0 0 0 0", "peer send bob hp p2 30");
 		Assert.Equal(2, bob.transform.position.y, 1);
 		Assert.Equal(30, bob.hp);
+		GameObject wall = new GameObject("wall1");
+		wall.AddComponent<BoxCollider>().isTrigger = true;
+		wall.transform.position = bob.transform.position;
+		Game.Run("frames 1");
+		Assert.Equal(30, bob.hp);
+		UnityEngine.Object.Destroy(wall);
 		bob.lockStateFrame = Common.FrameCount() + 10;
 		Game.Run("peer send bob action p2 17 0 0 0 0 0 0");
 		Assert.NotEqual(GameObj.S_FLYTO, bob.state);

@@ -160,6 +160,18 @@ public class EndTests {
 	}
 
 	[Fact]
+	public void GamerModeOffersNoContinueAfterATryOnNormal() {
+		start("mapID=2 unlockedStage0=11 unlockedStage1=11 unlockedStage2=2", launch);
+		Game.Run("ui btnPause", "ui btnQuit", "frames 30", "ui btnBackStageSelect", "frames 60", "ui btnGamer");
+		Game.Run(launch);
+		Assert.Equal(1f, GameUI.difficulty);
+		hit(Player.GetMyPlayer(), 2);
+		Game.Run("frames 100");
+		Assert.Equal(GameUI.ST_GAMEOVER, GameUI.state);
+		Assert.False(shown("objContinue(Clone)"));
+	}
+
+	[Fact]
 	public void TheBossesDeathClearsTheStagePaysItsCoinsAndUnlocksTheNext() {
 		start("mapID=2 unlockedStage0=2", launch);
 		killBoss();

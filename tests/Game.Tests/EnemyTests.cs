@@ -5,7 +5,17 @@ using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-public class EnemyTests {
+public class EnemyTests : IDisposable {
+	List<string> log = new List<string>();
+
+	public EnemyTests() {
+		Host.Log = log.Add;
+	}
+
+	public void Dispose() {
+		Host.Log = Console.WriteLine;
+	}
+
 	static string[] stage = { "frames 60", "ui btnStart", "frames 10", "ui btnSelectStage", "frames 10", "ui btnLaunch", "frames 400" };
 
 	// the example's `spawn NAME X Y HP` at (dx, dy) from the camera; the player flies at about (-24.6, 0.5) from it
@@ -60,6 +70,16 @@ public class EnemyTests {
 		Assert.Equal(1, count("itemcoin10"));
 		Assert.Equal(10, GameUI.charXP[GameUI.myCharID] - xp);
 		Assert.DoesNotContain(Game.Run("status"), l => l.StartsWith("enemy"));
+
+		// a hit flash leaves each material of each renderer in its own colour
+		Enemy tough = spawn("enemyplane1", 10, 0.5f, 1000);
+		MeshRenderer two = new GameObject("hull").AddComponent<MeshRenderer>(), one = new GameObject("wing").AddComponent<MeshRenderer>();
+		two.materials = new[] { new Material { color = Color.red }, new Material { color = Color.black } };
+		one.materials = new[] { new Material { color = Color.green } };
+		two.transform.parent = one.transform.parent = tough.transform;
+		Assert.True(until(() => tough.flashFrame % 5 == 2, 300));
+		Assert.True(until(() => tough.flashFrame % 5 == 0, 5));
+		Assert.Equal(new[] { Color.red, Color.black, Color.green }, new[] { two.materials[0].color, two.materials[1].color, one.materials[0].color });
 	}
 
 	[Fact]
@@ -124,6 +144,16 @@ public class EnemyTests {
 		Assert.False(first);
 		Assert.False(head);
 		Assert.Equal(Enemy.ENEMYSNAKE1SPIN, second.state);
+
+		// a purple worm's segment shot down before its turn is skipped
+		Enemy worm = spawn("enemywormpurple", 20, -5, 10);
+		Host.Frame();
+		Enemy shot = worm.objLink[1].GetComponent<Enemy>();
+		shot.setState(shot.dieState);
+		Host.Frames(30);
+		Assert.False(shot);
+		Assert.Equal(Enemy.ENEMYWORMPURPLEPART, worm.objLink[2].GetComponent<Enemy>().state);
+		Assert.DoesNotContain(log, l => l.Contains("Exception"));
 	}
 
 	[Fact]
@@ -148,6 +178,28 @@ public class EnemyTests {
 		Assert.Equal(0, enemyShots());
 		Assert.True(until(() => enemyShots() >= 6, 600));
 		Assert.Contains(Game.Run("status"), l => l.StartsWith("boss ebosscrushinator"));
+	}
+
+	[Fact]
+	public void BossAttacksKeepToTheirShapeAndPlane() {
+		Game.NewRecord();
+		Game.Start(stage);
+		Enemy malice = spawn("bossmalice", 15, 0, 100000);
+		Assert.True(until(() => malice.state == Enemy.BOSSMALICE && malice.stateFrame % 400 == 360, 2000));
+		Assert.InRange(malice.transform.Find("beam0").localScale.y, 0, 0.3f);
+
+		Enemy turret = spawn("bosshalcyonturret", -10, 0.5f, 1000);
+		turret.transform.position += Vector3.forward * 5;
+		Func<Weapon> ball = () => { foreach (Weapon w in Weapon.weaponList) if (w && w.weaponType == Weapon.halcyonBall) return w; return null; };
+		Assert.True(until(() => ball(), 250));
+		Assert.InRange(ball().transform.position.z, MapManager.targetCamPos.z, MapManager.targetCamPos.z + 0.5f);
+
+		List<Enemy> kojorius = new List<Enemy>();
+		for (int i = 0; i < 5; i++) kojorius.Add(spawn("bosskojorius", 15, i * 4 - 8, 100000));
+		Assert.True(until(() => kojorius.TrueForAll(k => k.state == Enemy.BOSSKOJORIUS), 2000));
+		Player.GetMyPlayer().setState(GameObj.S_DIE);
+		Host.Frames(200);
+		Assert.DoesNotContain(log, l => l.Contains("Exception"));
 	}
 
 	[Fact]

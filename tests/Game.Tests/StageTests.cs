@@ -111,6 +111,10 @@ public class StageTests {
 		Assert.Single(shots(Weapon.weaponCharge));
 		Game.Run("frames 40", "button BtnA down", "frames 3", "button BtnA up", "frames 2");
 		Assert.Equal(ammo - 1, GameUI.myAmmo);
+		Game.Run("pad connect", "frames 100", "button BtnA down", "frames 3", "button BtnA up", "frames 2");
+		Assert.Equal(ammo - 2, GameUI.myAmmo);
+		Game.Run("pad connect", "pad connect", "pad connect", "frames 100", "button BtnA down", "frames 3", "button BtnA up", "frames 2");
+		Assert.Equal(ammo - 3, GameUI.myAmmo);
 	}
 
 	[Fact]
@@ -121,6 +125,10 @@ public class StageTests {
 		pickUp(p, "itemcoin10");
 		pickUp(p, "itemcoin100");
 		Assert.Equal(coins + 110, GameUI.myCoin);
+		GameUI.camBound.transform.localScale = Vector3.one * 2;
+		Game.Run(spawn("itemcoin25", p.pos.x + 20, p.pos.y), "frames 1");
+		foreach (GameObject g in Host.All()) if (g.name.StartsWith("itemcoin25")) Assert.InRange(g.transform.localScale.y, 1.8f, 2.2f);
+		GameUI.camBound.transform.localScale = Vector3.one;
 		p.hp = 40;
 		Game.Run("frames 1");
 		Assert.Equal(0.4f, p.objHPBar.transform.Find("fill").localScale.x, 3);

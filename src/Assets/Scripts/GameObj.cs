@@ -247,8 +247,12 @@ public class GameObj : MonoBehaviour {
 
     public void initFlash() {
         render = GetComponentsInChildren<MeshRenderer>();
-        colorList = new Color[render.Length];
         int i = 0;
+        for (int j = 0; j < render.Length; j++) {
+            i += render[j].materials.Length;
+        }
+        colorList = new Color[i];
+        i = 0;
         for (int j = 0; j < render.Length; j++) {
             for (int k = 0; k < render[j].materials.Length; k++) {
                 colorList[i++] = render[j].materials[k].color;
@@ -318,10 +322,6 @@ public class GameObj : MonoBehaviour {
 
             if (Player.GetMyPlayer() == this)
             {
-                if (this.stateFrame == 15 || this.stateFrame == 30)
-                {
-                    this.sendAction();
-                }
                 GameUI.CustomLog("die" + GameUI.getLocation());
                 GameUI.powerLv = 0;
                 
@@ -336,6 +336,10 @@ public class GameObj : MonoBehaviour {
                     GameUI.myAmmo = 2;
                 }
             }
+        }
+        if (Player.GetMyPlayer() == this && (this.stateFrame == 15 || this.stateFrame == 30))
+        {
+            this.sendAction();
         }
         rigidbody.velocity += Vector3.down * 0.6f;
 
@@ -508,10 +512,9 @@ public class GameObj : MonoBehaviour {
             for (int i = 0; i < render.Length; i++) {
                 if (render[i]) {
                     for (int j = 0; j < render[i].materials.Length; j++ ) {
-                        render[i].materials[j].color = colorList[k];
+                        render[i].materials[j].color = colorList[k++];
                     }
                 }
-                k++;
             }
         }
     }

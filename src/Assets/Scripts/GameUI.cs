@@ -259,6 +259,14 @@ public class GameUI : MonoBehaviour {
 	    while (true)
 	    {
 	        controllers = UnityEngine.Input.GetJoystickNames();
+	        if (controllers.Length > controllerPlayer.Length)
+	        {
+	            Array.Resize(ref controllers, controllerPlayer.Length);
+	        }
+	        for (int i = 0; i < controllers.Length; i++)
+	        {
+	            controllerPlayer[i] = ReInput.players.GetPlayer(i);
+	        }
 	        
 	        if(!connected && controllers.Length > 0)
 	        {
@@ -269,11 +277,6 @@ public class GameUI : MonoBehaviour {
 	                Debug.Log ("Controller " + i + " : " + controllers[i]);
 	            }
 	            isControllerControl = true;
-	            
-	            for (int i = 0; i < controllers.Length; i++)
-	            {
-	                controllerPlayer[i] = ReInput.players.GetPlayer(i);
-	            }
 	        }else if (connected &&  controllers.Length == 0)
 	        {
 	            connected = false;
@@ -1472,7 +1475,7 @@ public class GameUI : MonoBehaviour {
 		                Destroy(objUI);
 		                Destroy(objOverlay);
 		                MapManager.removeRooms();
-		                PhotonNetwork.Disconnect();
+		                PhotonMenu.getInstance().Disconnect();
             		    setState(ST_LOBBY);
             		} else {
 		                if (mapID < 10)
@@ -1501,6 +1504,8 @@ public class GameUI : MonoBehaviour {
             if (stateFrame == 1) {
                 if (difficulty < 1) {
                     continueCount = 1;
+                } else {
+                    continueCount = 0;
                 }
                 if (mapID == 1 && difficulty == 0 && !isMulti) {
                     continueCount = 0;
@@ -1752,7 +1757,7 @@ public class GameUI : MonoBehaviour {
                 objUI.transform.Find("uibossbar/uibossbar2").GetComponent<Image>().fillAmount = getBossHP() / getBossMaxHP();
 
             }
-            if (bossList.Count > 0 && getBossHP() <= 0 && (MapManager.getMemberCount (PhotonMenu.getInstance().mySeatID ()) > 0)) {
+            if (bossList.Count > 0 && state != ST_STAGECLEAR && getBossHP() <= 0 && (MapManager.getMemberCount (PhotonMenu.getInstance().mySeatID ()) > 0)) {
                   setState (GameUI.ST_STAGECLEAR);
                 	Common.GetInstance().sendStageClear();
             }
@@ -1775,6 +1780,7 @@ public class GameUI : MonoBehaviour {
                 targetOpacityWhite = 1;
             }
             if (stateFrame > 600) {
+                saveRecord();
                 setState (ST_TITLE);
             }
         }

@@ -38,6 +38,7 @@ public class UICanvases : MonoBehaviour
 		{
 			PhotonMenu.getInstance().Disconnect();
 			Destroy(GameUI.objOverlay);
+			GameUI.saveRecord();
 			GameUI.setState(GameUI.ST_TITLE);
 			
 		}
@@ -526,7 +527,7 @@ public class UICanvases : MonoBehaviour
 		GameUI.saveRecord();
 		if(GameUI.isMulti)
 		{
-			PhotonNetwork.Disconnect();
+			PhotonMenu.getInstance().Disconnect();
 			GameUI.setState(GameUI.ST_LOBBY);
 		}
 		else GameUI.setState(GameUI.ST_TITLE);
