@@ -1,4 +1,3 @@
-// Enemy Behaviors
 using UnityEngine;
 using System;
 
@@ -1265,8 +1264,8 @@ public partial class Enemy : GameObj {
 				hp = maxHP;
 			}
 			if (targetObj){
-				Transform partPos = base.transform.Find("part");
-				partPos.LookAt(partPos.position + base.transform.forward + Vector3.right * Mathf.Sin(stateFrame*0.02f)*0.5f, partPos.up);
+				Transform part = base.transform.Find("part");
+				part.LookAt(part.position + base.transform.forward + Vector3.right * Mathf.Sin(stateFrame*0.02f)*0.5f, part.up);
 				Vector3 vec = Vector3.Normalize(targetObj.pos - base.transform.position);
 				
 				float adder = hp/maxHP;
@@ -1279,13 +1278,13 @@ public partial class Enemy : GameObj {
 				for (int i = 0; i < 8; i++){
 					Vector3 gotoVec = targetObj.pos;
 					if (i > 0){
-						partPos.localPosition = Vector3.forward * adder * 2.2f;
+						part.localPosition = Vector3.forward * adder * 2.2f;
 					}
-					gotoVec.z = partPos.position.z;
+					gotoVec.z = part.position.z;
 					gotoVec = gotoVec + base.transform.up * (8-i);
-					vec = Vector3.Normalize(gotoVec - partPos.position);
-					partPos.LookAt(partPos.position + Vector3.Lerp(partPos.forward, vec, 0.002f + i*0.002f), partPos.up);
-					partPos = partPos.Find("part");
+					vec = Vector3.Normalize(gotoVec - part.position);
+					part.LookAt(part.position + Vector3.Lerp(part.forward, vec, 0.002f + i*0.002f), part.up);
+					part = part.Find("part");
 					
 				}
 			}
@@ -1953,29 +1952,29 @@ public partial class Enemy : GameObj {
 			}
 			
 			if (targetObj){
-				Transform[] armies = new Transform[2];
-				armies[0] = base.transform.Find("body/shoulder0");
-				armies[1] = base.transform.Find("body/shoulder1");
-				armies[0].LookAt(armies[0].position + base.transform.up + base.transform.forward * Mathf.Cos(stateFrame*0.01f)*1.3f, armies[0].up);
-				armies[1].LookAt(armies[1].position - base.transform.up + base.transform.forward * Mathf.Sin(stateFrame*0.01f)*1.3f, armies[1].up);
+				Transform[] arms = new Transform[2];
+				arms[0] = base.transform.Find("body/shoulder0");
+				arms[1] = base.transform.Find("body/shoulder1");
+				arms[0].LookAt(arms[0].position + base.transform.up + base.transform.forward * Mathf.Cos(stateFrame*0.01f)*1.3f, arms[0].up);
+				arms[1].LookAt(arms[1].position - base.transform.up + base.transform.forward * Mathf.Sin(stateFrame*0.01f)*1.3f, arms[1].up);
 				
 				Vector3 vec = Vector3.Normalize(targetObj.pos - base.transform.position);
 				for (int i = 0; i < 6; i++){
 					for (int j = 0; j < 2; j++){	
 						Vector3 gotoVec = targetObj.pos;
-						gotoVec.z = armies[j].position.z;
+						gotoVec.z = arms[j].position.z;
 						if (j == 0){
 							gotoVec = gotoVec + base.transform.up * (8-i);
 						}
 						if (j == 1){
 							gotoVec = gotoVec + base.transform.up * -(8-i);
 						}
-						vec = Vector3.Normalize(gotoVec - armies[j].position);
-						armies[j].LookAt(armies[j].position + Vector3.Lerp(armies[j].forward, vec, 0.001f + i*0.002f), armies[j].up);
-						armies[j] = armies[j].Find("arm");
+						vec = Vector3.Normalize(gotoVec - arms[j].position);
+						arms[j].LookAt(arms[j].position + Vector3.Lerp(arms[j].forward, vec, 0.001f + i*0.002f), arms[j].up);
+						arms[j] = arms[j].Find("arm");
 						if (i%1 == 0 && isAIShoot(150, 200, GameUI.aiShootPercent)){
-							GameObj missileShoot = MapManager.spawnWeapon(this, armies[j].position + armies[j].forward * 2, Weapon.terrivoreBall);
-							missileShoot.transform.eulerAngles = new Vector3(armies[j].eulerAngles.x, armies[j].eulerAngles.y, 0);
+							GameObj missileShoot = MapManager.spawnWeapon(this, arms[j].position + arms[j].forward * 2, Weapon.terrivoreBall);
+							missileShoot.transform.eulerAngles = new Vector3(arms[j].eulerAngles.x, arms[j].eulerAngles.y, 0);
 						}
 					}
 				}
@@ -2647,9 +2646,9 @@ public partial class Enemy : GameObj {
 					scale.x = -Common.Abs(scale.x);
 				}
 				base.transform.localScale = scale;
-				Vector3 targetVec = base.transform.forward;
-				Vector3 forwardVec = targetObj.pos - pos;
-				Vector3 lastForwardVec = Vector3.Lerp(targetVec, forwardVec, 0.3f);
+				Vector3 forwardVec = base.transform.forward;
+				Vector3 targetVec = targetObj.pos - pos;
+				Vector3 lastForwardVec = Vector3.Lerp(forwardVec, targetVec, 0.3f);
 				base.transform.Find("body").LookAt(pos + lastForwardVec);
 			}
 			
@@ -2702,9 +2701,9 @@ public partial class Enemy : GameObj {
 					scale.x = -Common.Abs(scale.x);
 				}
 				base.transform.localScale = scale;
-				Vector3 targetVec = base.transform.forward;
-				Vector3 forwardVec = targetObj.pos - pos;
-				Vector3 lastForwardVec = Vector3.Lerp(targetVec, forwardVec, 0.2f);
+				Vector3 forwardVec = base.transform.forward;
+				Vector3 targetVec = targetObj.pos - pos;
+				Vector3 lastForwardVec = Vector3.Lerp(forwardVec, targetVec, 0.2f);
 				base.transform.Find("turret").LookAt(pos + lastForwardVec);
 			}
 			

@@ -1091,9 +1091,9 @@ public class GameUI : MonoBehaviour {
             }
             dragVel.x *= 0.9f;
 
-            int oldMapID = 1 + Mathf.RoundToInt(targetUICamPos / 26);
-            if (oldMapID != mapID && oldMapID >= 1 && oldMapID <= 10 && Mathf.Abs(dragVel.x) > 0.01f) {
-                mapID = oldMapID;
+            int camMapID = 1 + Mathf.RoundToInt(targetUICamPos / 26);
+            if (camMapID != mapID && camMapID >= 1 && camMapID <= 10 && Mathf.Abs(dragVel.x) > 0.01f) {
+                mapID = camMapID;
                 selectedButton = GameObject.Find("btnStage" + mapID).GetComponent<Selectable>();
                 focusSelectedButton();
             }
@@ -2259,14 +2259,14 @@ public class GameUI : MonoBehaviour {
     void updateHeartUI() {
     	if (!objUI)
     		return;
-		GameObject txtCoin = GameObject.Find("txtHearts");
-		if (txtCoin) {
+		GameObject txtHearts = GameObject.Find("txtHearts");
+		if (txtHearts) {
 			if (myContinue < 10)
-				txtCoin.GetComponent<Text>().text = "00" + myContinue;
+				txtHearts.GetComponent<Text>().text = "00" + myContinue;
 			else if (myContinue < 100)
-				txtCoin.GetComponent<Text>().text = "0" + myContinue;
+				txtHearts.GetComponent<Text>().text = "0" + myContinue;
 			else
-				txtCoin.GetComponent<Text>().text = "" + myContinue;
+				txtHearts.GetComponent<Text>().text = "" + myContinue;
         }
     }
 
@@ -2286,14 +2286,14 @@ public class GameUI : MonoBehaviour {
     }
     
     public static void updateStageIcon() {
-      Button btnx = GameObject.Find("btnEnd").GetComponent<Button>();
-      ColorBlock colorBlock = btnx.colors;
+      Button btnEnd = GameObject.Find("btnEnd").GetComponent<Button>();
+      ColorBlock colorBlock = btnEnd.colors;
       if (unlockedStage[saveRecordID] > MAX_LEVEL) {
         colorBlock.normalColor = new Color(1f, 1f, 1f, 1f);
       } else {
         colorBlock.normalColor = new Color(.7F, .7F, .7F, 1);
       }
-      btnx.colors = colorBlock;
+      btnEnd.colors = colorBlock;
       
       for (int i=1; i <= MAX_LEVEL; i++) {
         Button btn = GameObject.Find("btnStage" + i).GetComponent<Button>();

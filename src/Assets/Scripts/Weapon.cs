@@ -1662,11 +1662,11 @@ public class Weapon : GameObj {
 				}
 			}
 			
-			var num = 4 + (weaponLV-1);
+			var shotCount = 4 + (weaponLV-1);
 			angle = Mathf.Atan2(transform.forward.x, transform.forward.y);
 			float ang = angle * 180 / Mathf.PI;
 			ang += 120;
-			for (int i = 0; i < num; i++)
+			for (int i = 0; i < shotCount; i++)
 			{
 				GameObj obj = MapManager.spawnWeapon(this,pos + MapManager.scrollVel,weaponHomingShot);
 				obj.transform.eulerAngles = euler = new Vector3(ang,90,0);
