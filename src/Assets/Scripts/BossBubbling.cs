@@ -26,7 +26,7 @@ public class BossBubbling : MonoBehaviour {
 			v3.y += (Common.Rnd (1f) - 0.5f);
 			v3.z += (Common.Rnd (1f) - 0.5f);
 
-			GameObject go = (GameObject)Instantiate (MapManager.GetInstance ().fxList[0], transform.position, Quaternion.identity);
+			GameObject go = Instantiate (MapManager.GetInstance ().fxList[0], transform.position, Quaternion.identity);
 			go.transform.parent = transform;
 			go.transform.localPosition = v3;
 

@@ -41,7 +41,7 @@ public class BossCover: MonoBehaviour {
 			v3.x += -20 + Common.Rnd(40);
 			v3.y += -10 + Common.Rnd (20);
 
-			GameObject go = (GameObject)Instantiate (MapManager.GetInstance ().fxList[0], v3, Quaternion.identity);
+			GameObject go = Instantiate (MapManager.GetInstance ().fxList[0], v3, Quaternion.identity);
 			go.transform.position = v3;
 			go.transform.localScale = Vector3.one * (2 + Common.Rnd (2f));
 

@@ -34,7 +34,7 @@ public class Breakable : GameObj {
 
 	void doCrateDie() {
 		Common.PlaySound("breakwood");
-		GameObject go = (GameObject)Instantiate (objSpawn[0], transform.position, objSpawn[0].transform.rotation);
+		GameObject go = Instantiate (objSpawn[0], transform.position, objSpawn[0].transform.rotation);
 		go.transform.parent = transform.parent;
 
 		setState (S_DIE);

@@ -59,7 +59,7 @@ public class EndingCamera : MonoBehaviour {
 				pos.y += -5.0f + Common.Rnd(10.0f);
 				pos.z += -2.0f + Common.Rnd(4.0f);
 				
-				GameObject obj = (GameObject)Instantiate(MapManager.GetInstance().fxList[0],pos, Quaternion.identity);
+				GameObject obj = Instantiate(MapManager.GetInstance().fxList[0],pos, Quaternion.identity);
 				obj.transform.parent = MapManager.rootRoom.transform;
 				obj.transform.localScale *= 0.6f + Common.Rnd(1.0f);
 			}

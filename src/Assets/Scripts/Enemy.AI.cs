@@ -1026,8 +1026,8 @@ public partial class Enemy : GameObj {
 					objLink[index].GetComponent<GameObj>().maxHP = (float) (this.maxHP * 0.6);
 					objLink[index].GetComponent<GameObj>().hp = (float) (this.maxHP * 0.6);
 					if (index == 0){
-						objLink[index].GetComponent<GameObj>().maxHP = (float) (this.maxHP);
-						objLink[index].GetComponent<GameObj>().hp = (float) (this.maxHP);
+						objLink[index].GetComponent<GameObj>().maxHP = maxHP;
+						objLink[index].GetComponent<GameObj>().hp = maxHP;
 					}
 					objLink[index].GetComponent<GameObj>().rndID = ++rndID;
 					objLink[index].GetComponent<GameObj>().setState(ENEMYSNAKE1PART);
@@ -1125,7 +1125,7 @@ public partial class Enemy : GameObj {
 			if (ball0Frame == 20){
 				Common.PlayForcedSound("bossprotohydraspit");
 				GameObj protoHydraFireball = MapManager.spawnWeapon(this, objLink[5].transform.position + Vector3.back, Weapon.protoHydraBall);
-				spawnID = (int)(Mathf.CeilToInt(spawnID/10f)*10);
+				spawnID = Mathf.CeilToInt(spawnID/10f)*10;
 				protoHydraFireball.spawnID = spawnID;
 			}
 			if (ball0Frame == 60){
@@ -1542,7 +1542,7 @@ public partial class Enemy : GameObj {
 		}
 		
 		if (state == ENEMYSKYBREAKER + AI_DIE){
-			GameObject exGameObject = (GameObject) Instantiate(
+			GameObject exGameObject = Instantiate(
 							MapManager.GetInstance().spawnList[3], pos + base.transform.forward * -20 + 
 							base.transform.up * 1, Quaternion.identity);
 			base.transform.LookAt(MyCamera.getInstance().transform.position);
@@ -3048,7 +3048,7 @@ public partial class Enemy : GameObj {
 					Vector3 gotoPos = hole.transform.position + Vector3.back;
 					gotoPos.x = gotoPos.x + Common.Rnd(8) - 4;
 					gotoPos.y = gotoPos.y + Common.Rnd(8) - 4;
-					GameObject exGameObject = (GameObject) Instantiate(
+					GameObject exGameObject = Instantiate(
 						MapManager.GetInstance().fxList[0], base.transform.position, Quaternion.identity);
 					exGameObject.transform.parent = base.transform.parent;
 					exGameObject.transform.localPosition = gotoPos;
@@ -3268,7 +3268,7 @@ public partial class Enemy : GameObj {
 		if (state == BOSSTERRIVOREPART + AI_DIE){
 			if (stateFrame == 1 && prevState != state){
 				Common.PlayExplodeSound("explode" + (1+Common.Rnd(2)));
-				GameObject exGameObject = (GameObject) Instantiate(
+				GameObject exGameObject = Instantiate(
 								MapManager.GetInstance().fxList[0], base.transform.position + Vector3.back * 4, Quaternion.identity);
 				exGameObject.transform.parent = MapManager.rootRoom.transform;
 				exGameObject.transform.localScale = Vector3.one * (1.5f + Common.Rnd(1.5f));

@@ -245,11 +245,11 @@ public partial class Enemy : GameObj {
 		float ratio = rewardRatio > 0 ? rewardRatio : isBoss ? 50 : 1;
 		Vector3 dir = hurtPos == Vector3.zero ? Vector3.zero : Vector3.Normalize(pos - hurtPos);
 		if (fxDie) {
-			GameObject fx = (GameObject)Instantiate(fxDie, transform.position, Quaternion.identity);
+			GameObject fx = Instantiate(fxDie, transform.position, Quaternion.identity);
 			fx.transform.parent = MapManager.rootRoom.transform;
 		}
 		if (objCorpse) {
-			GameObject c = (GameObject)Instantiate(objCorpse, transform.position, transform.rotation);
+			GameObject c = Instantiate(objCorpse, transform.position, transform.rotation);
 			if (c.GetComponent<Corpse>()) {
 				c.GetComponent<Corpse>().hurtDir = dir;
 			}
@@ -269,7 +269,7 @@ public partial class Enemy : GameObj {
 				coins -= k == 7 ? 250 : k == 6 ? 100 : k == 5 ? 25 : 10;
 				Vector3 p = pos + new Vector3(-1 + Common.Rnd(2f, this), -1 + Common.Rnd(2f, this), 0);
 				p.x = Mathf.Max(p.x, MapManager.targetCamPos.x - 4);
-				GameObject coin = (GameObject)Instantiate(MapManager.GetInstance().spawnList[k], p, Quaternion.identity);
+				GameObject coin = Instantiate(MapManager.GetInstance().spawnList[k], p, Quaternion.identity);
 				coin.transform.parent = MapManager.rootRoom.transform;
 			}
 		}

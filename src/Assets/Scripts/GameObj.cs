@@ -222,7 +222,7 @@ public class GameObj : MonoBehaviour {
 
     public GameObj doSpawn(int spawnType) {
         GameObject obj = null;
-        obj = (GameObject)Instantiate(objSpawn[spawnType], pos, transform.rotation);
+        obj = Instantiate(objSpawn[spawnType], pos, transform.rotation);
         obj.transform.parent = transform.parent;
 
         GameObj gameObj = obj.GetComponent<GameObj>();
@@ -308,7 +308,7 @@ public class GameObj : MonoBehaviour {
             Player player = GetComponent<Player>();
 
             if (GameUI.isMulti && player) {
-                GameObject newObj = (GameObject)Instantiate(MapManager.GetInstance().spawnList[4], MapManager.targetCamPos + Vector3.right * (MapManager.camRangeX + 10), Quaternion.identity);
+                GameObject newObj = Instantiate(MapManager.GetInstance().spawnList[4], MapManager.targetCamPos + Vector3.right * (MapManager.camRangeX + 10), Quaternion.identity);
                 newObj.GetComponent<GameObj>().objectID = "respawn"+this.objectID;
                 newObj.GetComponent<GameObj>().targetID = this.objectID;
                 newObj.GetComponent<GameObj>().nickName = nickName;

@@ -367,7 +367,7 @@ public class GameUI : MonoBehaviour {
 	public static void showDialog(string name, string msg) {
 		Item p = new Item("char" + name);
 		if (!objOverlay) {
-			objOverlay = (GameObject)Instantiate(GetInstance().objDialog, Vector3.zero, Quaternion.identity);
+			objOverlay = Instantiate(GetInstance().objDialog, Vector3.zero, Quaternion.identity);
 		}
 		
 		objOverlay.transform.Find("txtName").GetComponent<Text>().text = p.displayName.ToUpper();
@@ -842,7 +842,7 @@ public class GameUI : MonoBehaviour {
                 Destroy(objBG);
                 Destroy(objUI);
 				MapManager.removeRooms();
-				MapManager.rootRoom = objBG = (GameObject) Instantiate(objEnd, Vector3.zero, Quaternion.identity); 
+				MapManager.rootRoom = objBG = Instantiate(objEnd, Vector3.zero, Quaternion.identity); 
 
 				selectedButton = GameObject.Find("btnFinish").GetComponent<Selectable>();
 				focusSelectedButton();
@@ -868,7 +868,7 @@ public class GameUI : MonoBehaviour {
 				Destroy(objBG);
                 Destroy(objUI);
                 MapManager.removeRooms();
-                objUI = (GameObject) Instantiate(objTitle, Vector3.zero, Quaternion.identity);
+                objUI = Instantiate(objTitle, Vector3.zero, Quaternion.identity);
 
                 selectedButton = GameObject.Find("btnstart").GetComponent<Selectable>();
                 focusSelectedButton();
@@ -987,7 +987,7 @@ public class GameUI : MonoBehaviour {
             }
             if (stateFrame == 1) {
                 Destroy(objUI);
-                objUI = (GameObject) Instantiate(objOptions, Vector3.zero, Quaternion.identity);
+                objUI = Instantiate(objOptions, Vector3.zero, Quaternion.identity);
                 selectedButton = GameObject.Find("btnQuality" + qualityLevel).GetComponent<Selectable>();
                 focusSelectedButton();
             }
@@ -1048,7 +1048,7 @@ public class GameUI : MonoBehaviour {
                 MapManager.removeRooms();
             	checkPointID = 0;
             	opacityWhite = 1;
-                objUI = (GameObject) Instantiate(objStageSelect, Vector3.zero, Quaternion.identity);
+                objUI = Instantiate(objStageSelect, Vector3.zero, Quaternion.identity);
 				if (mapID < 1)
 					mapID = 1;
 
@@ -1133,12 +1133,12 @@ public class GameUI : MonoBehaviour {
             	opacityWhite = 1;
             	targetOpacityWhite = 0;
                 Destroy(objUI);
-                objUI = (GameObject) Instantiate(objCharSelect, Vector3.zero, Quaternion.identity);
+                objUI = Instantiate(objCharSelect, Vector3.zero, Quaternion.identity);
 				GameObject.Find("charpaul").transform.position += Vector3.back * Common.Rnd(1);
 
                 GameObject node = (GameObject)Resources.Load ("stage" + mapID);
 
-                GameObject node2 = (GameObject) Instantiate(node);
+                GameObject node2 = Instantiate(node);
                 node2.transform.parent = GameObject.Find("stage" + mapID + "parent").transform;
                 node2.transform.localEulerAngles = Vector3.zero;
                 node2.transform.localPosition = Vector3.zero;
@@ -1217,7 +1217,7 @@ public class GameUI : MonoBehaviour {
             	opacityWhite = 1;
             	targetOpacityWhite = 0;
                 Destroy(objUI);
-                objUI = (GameObject) Instantiate(objShop, Vector3.zero, Quaternion.identity);
+                objUI = Instantiate(objShop, Vector3.zero, Quaternion.identity);
 
                 selectedButton = objUI.transform.Find("tsuistore/btn1dollar").GetComponent<Selectable>();
                 focusSelectedButton();
@@ -1239,7 +1239,7 @@ public class GameUI : MonoBehaviour {
             	opacityWhite = 1;
             	targetOpacityWhite = 0;
                 Destroy(objUI);
-                objUI = (GameObject) Instantiate(objHelp, Vector3.zero, Quaternion.identity);
+                objUI = Instantiate(objHelp, Vector3.zero, Quaternion.identity);
                 selectedButton = objUI.transform.Find("tsuihelp/btnBack").GetComponent<Selectable>();
                 focusSelectedButton();
 			}
@@ -1280,7 +1280,7 @@ public class GameUI : MonoBehaviour {
             }
             if (stateFrame == 1) {
             	Destroy(objUI);
-                objUI = (GameObject) Instantiate(objMulti, Vector3.zero, Quaternion.identity);
+                objUI = Instantiate(objMulti, Vector3.zero, Quaternion.identity);
                 selectedButton = GameObject.Find("btnarcade").GetComponent<Button>();
         	}
         	
@@ -1333,7 +1333,7 @@ public class GameUI : MonoBehaviour {
 				targetOpacityWhite = 0;
 				PhotonMenu.getInstance().StartLobby();
 				
-				objUI = (GameObject) Instantiate(objLobbyBG, Vector3.zero, Quaternion.identity);
+				objUI = Instantiate(objLobbyBG, Vector3.zero, Quaternion.identity);
 			    objUI.transform.Find("uiLobby/imagePlayer").GetComponent<Image>().sprite = (Resources.Load ("uichar" + getCharMapName(myCharID), typeof(Sprite))) as Sprite;
             }
 			if (!PhotonNetwork.connected && stateFrame % 180 == 0) {
@@ -1395,7 +1395,7 @@ public class GameUI : MonoBehaviour {
                 msgBoxStatus = "";
                 if (!isMulti && continueCount > 0) {
 				  	continueCount = 0;
-                    objOverlay = (GameObject) Instantiate(objContinue, Vector3.zero, Quaternion.identity);
+                    objOverlay = Instantiate(objContinue, Vector3.zero, Quaternion.identity);
                     msgBoxStatus = "continue?";
 
     		        objOverlay.transform.Find("btnContinue/txt").GetComponent<Text>().text = "CONTINUE x " + myContinue;
@@ -1533,7 +1533,7 @@ public class GameUI : MonoBehaviour {
             if (stateFrame > 180) {
                 state = ST_GAME;
                 if (!objUI) {
-                    objUI = (GameObject) Instantiate(objGameUI, Vector3.zero, Quaternion.identity);
+                    objUI = Instantiate(objGameUI, Vector3.zero, Quaternion.identity);
                 }
                 print ("controlDir=" + controlDirX + " btn=" + GameObject.Find("btnGameA"));
                 GameObject.Find("btnGameA").transform.localPosition = new Vector3(controlDirX * 455, -255);
@@ -1552,7 +1552,7 @@ public class GameUI : MonoBehaviour {
                 Destroy(objBG);
                 Destroy(objUI);
                 Destroy(objOverlay);
-                objUI = (GameObject) Instantiate(objGameUI, Vector3.zero, Quaternion.identity);
+                objUI = Instantiate(objGameUI, Vector3.zero, Quaternion.identity);
                 GameObject.Find("btnGameA").transform.localPosition = new Vector3(controlDirX * 455, -262);
                 print ("controlDir=" + controlDirX + " btn=" + GameObject.Find("btnGameA"));
                 objUI.transform.Find("btnJoyBG").gameObject.SetActive(false);
@@ -2076,7 +2076,7 @@ public class GameUI : MonoBehaviour {
 	public static void updateUnlockPet() {
 		for (int i=0; i < MAX_PET_ID; i++) {
 			if (unlockedPet[i]) {
-         		((Image) objUI.transform.Find("tsuicharselect/petlayer/uistatboxpet"+i+"/imgPet"+i).gameObject.GetComponent<Image>()).color = new Color(1f, 1f, 1f, 1f);
+         		objUI.transform.Find("tsuicharselect/petlayer/uistatboxpet"+i+"/imgPet"+i).gameObject.GetComponent<Image>().color = new Color(1f, 1f, 1f, 1f);
          		objUI.transform.Find("tsuicharselect/petlayer/uistatboxpet"+i+"/txtPet"+i).gameObject.GetComponent<Text>().text = "";                
             }
         }
@@ -2085,7 +2085,7 @@ public class GameUI : MonoBehaviour {
 	public static void updateUnlockChar() {
         for (int i = 0; i < MAX_CHAR_ID; i++) {
           if (unlockedChar [i] && GameObject.Find ("uichar" + i)) {
-            ((Image)GameObject.Find ("uichar" + i).GetComponent<Image> ()).color = new Color (1.0f, 1.0f, 1.0f, 1.0f);
+            GameObject.Find ("uichar" + i).GetComponent<Image> ().color = new Color (1.0f, 1.0f, 1.0f, 1.0f);
           }
         }
 	}
@@ -2192,16 +2192,16 @@ public class GameUI : MonoBehaviour {
         float scale = camBound.transform.localScale.y;
         if (bossCoinCount > 1250) {
             bossCoinCount -= 250;
-            coin = (GameObject)Instantiate(MapManager.GetInstance().spawnList[7], pos, Quaternion.identity);
+            coin = Instantiate(MapManager.GetInstance().spawnList[7], pos, Quaternion.identity);
         } else if (bossCoinCount > 800) {
             bossCoinCount -= 100;
-            coin = (GameObject)Instantiate(MapManager.GetInstance().spawnList[6], pos, Quaternion.identity);
+            coin = Instantiate(MapManager.GetInstance().spawnList[6], pos, Quaternion.identity);
         } else if (bossCoinCount > 225) {
             bossCoinCount -= 25;
-            coin = (GameObject)Instantiate(MapManager.GetInstance().spawnList[5], pos, Quaternion.identity);
+            coin = Instantiate(MapManager.GetInstance().spawnList[5], pos, Quaternion.identity);
         } else {
             bossCoinCount -= 10;
-            coin = (GameObject)Instantiate(MapManager.GetInstance().spawnList[0], pos, Quaternion.identity);
+            coin = Instantiate(MapManager.GetInstance().spawnList[0], pos, Quaternion.identity);
         }
         coin.transform.position += Vector3.right * scale * (-3f + Common.Rnd(6f));
         coin.transform.position += Vector3.up * scale * (-3f + Common.Rnd(6f));

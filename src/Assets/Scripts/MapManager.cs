@@ -64,7 +64,7 @@ public class MapManager : MonoBehaviour {
 		removeRooms();
 		rootRoom = new GameObject("rootRoom");
 		GameObject prefab = Resources.Load("map" + GameUI.mapID) as GameObject;
-		objMap = prefab ? (GameObject)Instantiate(prefab, Vector3.zero, Quaternion.identity) : new GameObject("map" + GameUI.mapID);
+		objMap = prefab ? Instantiate(prefab, Vector3.zero, Quaternion.identity) : new GameObject("map" + GameUI.mapID);
 		objMap.transform.parent = rootRoom.transform;
 		bounds.Clear();
 		bounds.AddRange(objMap.GetComponentsInChildren<CameraBound>());
@@ -143,7 +143,7 @@ public class MapManager : MonoBehaviour {
 
 	public static GameObj spawnPlayer(string objectID, string nickName, int skinID) {
 		Quaternion rot = Quaternion.LookRotation(scrollVel.x < 0 ? Vector3.left : Vector3.right);
-		GameObject go = (GameObject)Instantiate(GetInstance().charList[skinID], targetCamPos, rot);
+		GameObject go = Instantiate(GetInstance().charList[skinID], targetCamPos, rot);
 		if (rootRoom) {
 			go.transform.parent = rootRoom.transform;
 		}
@@ -163,7 +163,7 @@ public class MapManager : MonoBehaviour {
 
 	// never registered: Weapon calls this while walking objectMap
 	public static GameObj spawnWeapon(GameObj owner, Vector3 pos, int weaponType) {
-		GameObject go = (GameObject)Instantiate(GetInstance().weaponList[weaponType], pos, owner ? owner.transform.rotation : Quaternion.identity);
+		GameObject go = Instantiate(GetInstance().weaponList[weaponType], pos, owner ? owner.transform.rotation : Quaternion.identity);
 		if (rootRoom) {
 			go.transform.parent = rootRoom.transform;
 		}

@@ -42,7 +42,7 @@ public class Player : GameObj {
             Rigidbody goRigid = objAttach.GetComponent<Rigidbody>(); 
         }
          
-        objHPBar= Instantiate(MapManager.GetInstance().spawnList[1], transform.position, Quaternion.identity ) as GameObject;
+        objHPBar= Instantiate(MapManager.GetInstance().spawnList[1], transform.position, Quaternion.identity );
         objHPBar.GetComponent<HPBar>().targetObj = this;
         objHPBar.transform.parent =transform.parent;
         objHPBar.transform.Find("txtname").GetComponent<TextMesh>().text =nickName;
@@ -546,7 +546,7 @@ public class Player : GameObj {
             } else if (lv == 5) {
                 i = 1;
             }
-            GameObject objPet = Instantiate(MapManager.GetInstance().petList[GameUI.myPetID[i]], transform.position, GetMyPlayer().transform.rotation ) as GameObject;
+            GameObject objPet = Instantiate(MapManager.GetInstance().petList[GameUI.myPetID[i]], transform.position, GetMyPlayer().transform.rotation );
             objPet.GetComponent<Weapon>().targetObj = GetMyPlayer();
             objPet.transform.parent= MapManager.rootRoom.transform;
             GetMyPlayer().objPet[i] = objPet.GetComponent<GameObj>();

@@ -600,7 +600,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -626,7 +626,7 @@ public class Weapon : GameObj {
 				{
 					if (objDie)
 					{
-						GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+						GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 						o.transform.LookAt(MyCamera.getInstance().transform.position);
 						o.transform.position += o.transform.forward;
 					}
@@ -657,7 +657,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -689,7 +689,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -732,7 +732,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -766,7 +766,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1163,7 +1163,7 @@ public class Weapon : GameObj {
 			
 			if (stateFrame %4 == 1)
 			{
-				GameObject o = (GameObject)Instantiate(MapManager.GetInstance().fxList[1], pos, transform.rotation);
+				GameObject o = Instantiate(MapManager.GetInstance().fxList[1], pos, transform.rotation);
 				o.transform.eulerAngles = new Vector3(0,0,Common.Rnd(360));
 			}
 			if (stateFrame > 10 && stateFrame < 30)
@@ -1191,7 +1191,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1240,7 +1240,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1290,7 +1290,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1345,7 +1345,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1421,7 +1421,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1520,7 +1520,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1573,7 +1573,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1609,7 +1609,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1632,7 +1632,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1704,7 +1704,7 @@ public class Weapon : GameObj {
 			
 			if (stateFrame %4 == 1)
 			{
-				GameObject o = (GameObject)Instantiate(MapManager.GetInstance().fxList[1], pos, transform.rotation);
+				GameObject o = Instantiate(MapManager.GetInstance().fxList[1], pos, transform.rotation);
 				o.transform.eulerAngles = new Vector3(0,0,Common.Rnd(360));
 			}
 			if (walkSpeed < 0.9f)
@@ -1718,7 +1718,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1914,7 +1914,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1935,7 +1935,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -1967,7 +1967,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -2003,7 +2003,7 @@ public class Weapon : GameObj {
 			
 			if (stateFrame %4 == 1)
 			{
-				GameObject o = (GameObject)Instantiate(MapManager.GetInstance().fxList[1], pos, transform.rotation);
+				GameObject o = Instantiate(MapManager.GetInstance().fxList[1], pos, transform.rotation);
 				o.transform.eulerAngles = new Vector3(0,0,Common.Rnd(360));
 			}
 			if (walkSpeed < 0.8f)
@@ -2021,7 +2021,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -2043,7 +2043,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -2065,7 +2065,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -2087,7 +2087,7 @@ public class Weapon : GameObj {
 			{
 				if (objDie)
 				{
-					GameObject o = (GameObject)Instantiate(objDie, transform.position, transform.rotation);
+					GameObject o = Instantiate(objDie, transform.position, transform.rotation);
 					o.transform.LookAt(MyCamera.getInstance().transform.position);
 					o.transform.position += o.transform.forward;
 				}
@@ -2129,7 +2129,7 @@ public class Weapon : GameObj {
 		{
 			GameObject turret = transform.Find("turret").gameObject;
 			Vector3 pStart = pos + Vector3.up *1.3f + turret.transform.forward * 1.5f;
-			GameObject obj = (GameObject)Instantiate(objSpawn[0], pStart, turret.transform.rotation);
+			GameObject obj = Instantiate(objSpawn[0], pStart, turret.transform.rotation);
 			GameObj gameObj = obj.GetComponent<GameObj>();
 			gameObj.teamID = teamID;
 			gameObj.fallDamage = 100;

@@ -280,7 +280,7 @@ public class UICanvases : MonoBehaviour
 		Common.PlayForcedSound("pause1");
         if(GameUI.isPaused)return;
         GameUI.isPaused = true;
-		GameUI.objPauseMenu = (GameObject)Instantiate(GameUI.GetInstance().objPause, Vector3.zero, Quaternion.identity);
+		GameUI.objPauseMenu = Instantiate(GameUI.GetInstance().objPause, Vector3.zero, Quaternion.identity);
         if(!GameUI.isMulti)Time.timeScale = 0;
     }
     
@@ -457,7 +457,7 @@ public class UICanvases : MonoBehaviour
 			if(GameUI.stateFrame>10)Common.PlayForcedSound("pickuppet");
 			Transform petparent = transform.Find("tscharselect/uipets/petparent"+GameUI.petSlotID);
 			Destroy(petparent.Find("petdummy").gameObject);
-			GameObject petToon = (GameObject)Instantiate(MapManager.GetInstance().petList[petID], petparent.position, petparent.rotation);
+			GameObject petToon = Instantiate(MapManager.GetInstance().petList[petID], petparent.position, petparent.rotation);
 			Destroy(petToon.GetComponent<Weapon>());
 			petToon.name = "petdummy";
 			petToon.transform.parent = petparent;
@@ -499,7 +499,7 @@ public class UICanvases : MonoBehaviour
 		
 		Transform charparent = transform.Find("tscharselect/charparent");
 		Destroy(charparent.Find("chardummy").gameObject);
-		GameObject charToon = (GameObject)Instantiate(MapManager.GetInstance().charList[charID], charparent.position, charparent.rotation);
+		GameObject charToon = Instantiate(MapManager.GetInstance().charList[charID], charparent.position, charparent.rotation);
 		Destroy(charToon.GetComponent<Player>());
 		charToon.name = "chardummy";
 		charToon.transform.parent = charparent;
