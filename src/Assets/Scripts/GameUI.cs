@@ -402,13 +402,11 @@ public class GameUI : MonoBehaviour {
   	 }
 
     public static int getMaxXP(int lv) {
-        int val = lv * 6000;
-        return val;
+        return lv * 6000;
     }
 	public static int getMaxCharXP(int lv)
 	{
-	    int val = lv * 6000;
-	    return val;
+	    return lv * 6000;
 	}
 	
 	int getMaxLives()
@@ -1641,7 +1639,7 @@ public class GameUI : MonoBehaviour {
 			if (Input.GetKey (KeyCode.RightArrow) || Input.GetKey(KeyCode.D) || getButtonPress("RIGHT")) {
 				joyX[0] = 50;
 			}
-			if (objUI && GameObjectExtensions.GetActive(objUI)) {
+			if (objUI && objUI.GetActive()) {
 				objUI.transform.Find("btnJoyBG/btnJoy").localPosition = new Vector3(joyX[0], joyY[0], 0);
 			}
 
@@ -1692,7 +1690,7 @@ public class GameUI : MonoBehaviour {
 				objGameButtons = GameObject.Find("gameButtons");
 			}
 
-			if (!GameObjectExtensions.GetActive(objUI)) {
+			if (!objUI.GetActive()) {
 				objUI.SetActive(true);
             }
 			

@@ -786,9 +786,7 @@ public class Player : GameObj {
             euler.z--;
         }
         transform.eulerAngles = euler;
-       float tmpPosX = pos.x;
-       tmpPosX += transform.forward.x *0.1f;
-       pos.x = tmpPosX;
+       pos.x += transform.forward.x *0.1f;
        transform.position = pos = pos + MapManager.scrollVel;
         invFrame = Common.FrameCount() + 60;
         if (stateFrame >= 90) {

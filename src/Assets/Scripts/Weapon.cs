@@ -427,7 +427,7 @@ public class Weapon : GameObj {
 				}
 				if (mod >= 120)
 				{
-					euler.x += 4;;
+					euler.x += 4;
 				}
 				}
 			}
@@ -442,7 +442,7 @@ public class Weapon : GameObj {
 				}
 				if (mod >= 120)
 				{
-					euler.x -= 4;;
+					euler.x -= 4;
 				}
 				}
 			}
@@ -457,7 +457,7 @@ public class Weapon : GameObj {
 				}
 				if (mod >= 90)
 				{
-					euler.x -= 3;;
+					euler.x -= 3;
 				}
 				}
 			}
@@ -473,7 +473,7 @@ public class Weapon : GameObj {
 				}
 				if (mod >= 90)
 				{
-					euler.x += 3;;
+					euler.x += 3;
 				}
 				}
 			}
@@ -1168,7 +1168,7 @@ public class Weapon : GameObj {
 			}
 			if (stateFrame > 10 && stateFrame < 30)
 			{
-				walkSpeed *= 0.97f;;
+				walkSpeed *= 0.97f;
 
 			}
 			if (stateFrame > 30 && walkSpeed < 0.25f + 0.15f*GameUI.aiBulletSpeedRatio)
@@ -1734,7 +1734,6 @@ public class Weapon : GameObj {
 				isSpecialWeapon = true;
 				if (weaponType == weaponRing)
 				{
-					GameObj objParent = this.objParent;
 					if (objParent)
 						objParent.invFrame = Common.FrameCount()+30;
 					
