@@ -897,9 +897,9 @@ public class GameUI : MonoBehaviour {
             if (GameObject.Find("upgradeIcon") != null) {
                 GameObject.Find("upgradeIcon").SetActive(!isFullUnlock);
             }
-            objUI.transform.Find("uiTitle/btnNormal").gameObject.SetActive(unlockedStage[0] > 10);
-            objUI.transform.Find("uiTitle/btnHard").gameObject.SetActive(unlockedStage[0] > 10);
-            objUI.transform.Find("uiTitle/btnGamer").gameObject.SetActive(unlockedStage[1] > 10);
+            objUI.transform.Find("uiTitle/btnNormal").gameObject.SetActive(unlockedStage[0] > MAX_LEVEL);
+            objUI.transform.Find("uiTitle/btnHard").gameObject.SetActive(unlockedStage[0] > MAX_LEVEL);
+            objUI.transform.Find("uiTitle/btnGamer").gameObject.SetActive(unlockedStage[1] > MAX_LEVEL);
 
             doControllerUI();
 
@@ -1090,7 +1090,7 @@ public class GameUI : MonoBehaviour {
             dragVel.x *= 0.9f;
 
             int camMapID = 1 + Mathf.RoundToInt(targetUICamPos / 26);
-            if (camMapID != mapID && camMapID >= 1 && camMapID <= 10 && Mathf.Abs(dragVel.x) > 0.01f) {
+            if (camMapID != mapID && camMapID >= 1 && camMapID <= MAX_LEVEL && Mathf.Abs(dragVel.x) > 0.01f) {
                 mapID = camMapID;
                 selectedButton = GameObject.Find("btnStage" + mapID).GetComponent<Selectable>();
                 focusSelectedButton();
@@ -1469,24 +1469,24 @@ public class GameUI : MonoBehaviour {
                 saveRecord();
 
             	if (isMulti) {
-            		if (mapID == 10) {
+            		if (mapID == MAX_LEVEL) {
 		                Destroy(objUI);
 		                Destroy(objOverlay);
 		                MapManager.removeRooms();
 		                PhotonMenu.getInstance().Disconnect();
             		    setState(ST_LOBBY);
             		} else {
-		                if (mapID < 10)
+		                if (mapID < MAX_LEVEL)
 		                    mapID++;
             		    setState(ST_READY);
             		}
 
             	} else {
-            		if (mapID == 10) {
+            		if (mapID == MAX_LEVEL) {
 		                mapID = 1;
             			setState (ST_END);
             		} else {
-		                if (mapID < 10)
+		                if (mapID < MAX_LEVEL)
 		                    mapID++;
 		 		          setState(ST_STAGESELECT);
 		            }

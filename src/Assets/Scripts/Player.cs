@@ -411,8 +411,8 @@ public class Player : GameObj {
         } 
         if (powLv >= 4) {
             weaponPower = level;
-            if (weaponPower >= 7) {
-               weaponPower = 7;
+            if (weaponPower >= GameUI.MAX_WEAPON_LV) {
+               weaponPower = GameUI.MAX_WEAPON_LV;
             }
         } 
         if (GameUI.kPressA <= 0 && Common.FrameCount() > GameUI.releaseChargeFrame[0]+20 ) {
@@ -615,8 +615,8 @@ public class Player : GameObj {
         }
         if (powLv >= 4) {
             weaponPower = level;
-            if (weaponPower >= 7) {
-               weaponPower = 7;
+            if (weaponPower >= GameUI.MAX_WEAPON_LV) {
+               weaponPower = GameUI.MAX_WEAPON_LV;
             }
         }
         if (Common.FrameCount() % 5 == 1 && Common.FrameCount() %40 > 10) {
